@@ -1,6 +1,5 @@
 using System;
 using HalconDotNet;
-using Vis.Common;
 
 namespace Brarilia.Halcon
 {

@@ -4,9 +4,7 @@ using System.Linq;
 using HalconDotNet;
 using Newtonsoft.Json;
 using Brarilia.Common.Task;
-using Brarilia.Common.Monitor;
 using Brarilia.Common;
-using Brarilia.Common.HalconExtension;
 
 namespace Brarilia.Halcon
 {
