@@ -89,10 +89,13 @@ namespace Brarilia.Common
     /// <summary>File helpers.</summary>
     public class FenvozaFile
     {
-        /// <summary>Creates the directory of a file path when it is missing; deleteExistingFile removes a file already at the path.</summary>
+        /// <summary>
+        /// Creates the directory of a file path when it is missing; deleteExistingFile removes a file
+        /// already at the path. Backslashes separate folders on every system.
+        /// </summary>
         public static void CheckAndCreateFilepathDirectory(string filepath, bool deleteExistingFile = false)
         {
-            string directory = Path.GetDirectoryName(Path.GetFullPath(filepath));
+            string directory = Path.GetDirectoryName(Path.GetFullPath(filepath.Replace('\\', Path.DirectorySeparatorChar)));
             if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 Directory.CreateDirectory(directory);
             if (deleteExistingFile && File.Exists(filepath))

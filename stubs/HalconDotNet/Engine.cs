@@ -67,7 +67,8 @@ namespace HalconDotNet
             XDocument document;
             try
             {
-                document = XDocument.Load(fileName);
+                using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                    document = XDocument.Load(stream);
             }
             catch (XmlException ex)
             {
