@@ -198,7 +198,7 @@ namespace Brarilia.Halcon
                     new HTuple(0, (int)columnLeft),      // OffsetCol
                     new HTuple(0, 0),      // Row1
                     new HTuple(0, (int)columnRight),      // Col1
-                    new HTuple(leftWidth, rightWidth),      // Row2
+                    new HTuple(leftHeight, rightHeight),      // Row2
                     new HTuple(columnLeft, leftWidth),      // Col2
                     leftWidth + rightWidth,      // Width
                     new HTuple(rightHeight));

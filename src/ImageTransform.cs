@@ -78,9 +78,9 @@ namespace Brarilia.Halcon
             {
                 bmpData = src.LockBits(rectangle, ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 hImage = new HImage();
-                // The Bitmap 24bpp layout stores bytes in BGR order, yet the channels are read as
-                // "rgb".
-                hImage.GenImageInterleaved(bmpData.Scan0, "rgb", src.Width, src.Height, 0, "byte", 0, 0, 0, 0, -1, 0);
+                // The Bitmap 24bpp layout stores bytes in BGR order, so the channels are read as
+                // "bgr".
+                hImage.GenImageInterleaved(bmpData.Scan0, "bgr", src.Width, src.Height, 0, "byte", 0, 0, 0, 0, -1, 0);
             }
             else
             {
