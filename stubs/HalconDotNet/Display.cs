@@ -1,8 +1,9 @@
 // Stand-in for MVTec HALCON's windows (HalconDotNet). HALCON's window is a renderer and is not
 // rebuilt: HWindow keeps its part, extents, colour, draw mode and font and maps mouse positions
-// to image coordinates; nothing is painted on screen. A "buffer" window keeps an image of its
-// extents: images are copied in, regions filled in the set colour; text and contours are not
-// drawn. Drawing objects keep their parameters.
+// to image coordinates; nothing is painted on screen. Each window keeps an image of its extents
+// (what a "buffer" window holds, and what DumpWindowImage gives): images are copied in, regions
+// filled in the set colour; text and contours are not drawn. Drawing objects keep their
+// parameters.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -19,7 +20,6 @@ namespace HalconDotNet
         internal string DrawMode = "fill";
         internal string Font = "";
         internal double LineWidth = 1;
-        internal bool IsBuffer;
         internal HImageData Buffer;
         internal double MouseRow, MouseCol;
         internal int MouseButton;
@@ -34,7 +34,6 @@ namespace HalconDotNet
 
         public void OpenWindow(int row, int column, int width, int height, IntPtr fatherWindow, string mode, string machine)
         {
-            IsBuffer = mode == "buffer";
             SetWindowExtents(row, column, width, height);
             SetPart(0, 0, WindowHeight - 1, WindowWidth - 1);
         }
@@ -43,8 +42,7 @@ namespace HalconDotNet
         {
             WindowWidth = Math.Max(width, 1);
             WindowHeight = Math.Max(height, 1);
-            if (IsBuffer)
-                Buffer = new HImageData("byte", WindowWidth, WindowHeight, 3);
+            Buffer = new HImageData("byte", WindowWidth, WindowHeight, 3);
         }
 
         public void SetPart(HTuple row1, HTuple column1, HTuple row2, HTuple column2)
@@ -89,8 +87,7 @@ namespace HalconDotNet
 
         public void ClearWindow()
         {
-            if (Buffer != null)
-                Buffer = new HImageData("byte", WindowWidth, WindowHeight, 3);
+            Buffer = new HImageData("byte", WindowWidth, WindowHeight, 3);
         }
 
         /// <summary>Image row and column of a window pixel, through the part.</summary>
@@ -105,8 +102,6 @@ namespace HalconDotNet
         {
             if (obj == null || !obj.IsInitialized())
                 throw new HalconException("Uninitialized object");
-            if (Buffer == null)
-                return;
             foreach (var element in obj.Elements)
             {
                 if (element is HImageData image)
@@ -159,8 +154,6 @@ namespace HalconDotNet
 
         public HImage DumpWindowImage()
         {
-            if (Buffer == null)
-                throw new HalconException("Only a buffer window keeps an image");
             return new HImage(HObject.Of(new[] { Buffer.Copy() }));
         }
 
