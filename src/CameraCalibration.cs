@@ -608,7 +608,11 @@ namespace Brarilia.Halcon
         public void GetToolInBasePoseEyeInHand(HTuple objInCamePose,
                                                out HTuple ToolInBasePose)
         {
-            ToolInBasePose = new HTuple();
+            // The tool in base follows from the object in base, the inverted object-in-camera
+            // pose and the tool in camera.
+            HOperatorSet.PoseInvert(objInCamePose, out HTuple CamInObjPose);
+            HOperatorSet.PoseCompose(ObjInBasePose, CamInObjPose, out HTuple CamInBasePose);
+            HOperatorSet.PoseCompose(CamInBasePose, ToolInCamPose, out ToolInBasePose);
         }
 
         public void TransPoint2D(double x, double y, out double Qx, out double Qy)

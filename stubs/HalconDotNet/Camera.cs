@@ -494,7 +494,8 @@ namespace HalconDotNet
             double A = s[0], B = s[1], C = s[2], D = s[3], E = s[4];
             double det = 4 * A * C - B * B;
             double x0 = (B * E - 2 * C * D) / det, y0 = (B * D - 2 * A * E) / det;
-            double f = 1 + A * x0 * x0 + B * x0 * y0 + C * y0 * y0 + D * x0 + E * y0;
+            // Moved to the centre the conic reads A u^2 + B u v + C v^2 = f.
+            double f = 1 - (A * x0 * x0 + B * x0 * y0 + C * y0 * y0 + D * x0 + E * y0);
             // Eigenvalues of [[A, B/2], [B/2, C]] give the half axes.
             double mean = (A + C) / 2, diff = Math.Sqrt((A - C) * (A - C) / 4 + B * B / 4);
             double l1 = mean - diff, l2 = mean + diff;

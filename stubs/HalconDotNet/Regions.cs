@@ -61,14 +61,19 @@ namespace HalconDotNet
                 yield return HRegionData.Key(n == 0 ? r1 : (int)Math.Round(r1 + (r2 - r1) * (double)i / n), n == 0 ? c1 : (int)Math.Round(c1 + (c2 - c1) * (double)i / n));
         }
 
+        /// <summary>"lines": every rowSteps-th row and columnSteps-th column; "points": only where they cross.</summary>
         public static void GenGridRegion(out HObject regionGrid, HTuple rowSteps, HTuple columnSteps, HTuple type, HTuple width, HTuple height)
         {
             var region = new HRegionData();
             int rs = rowSteps.I, cs = columnSteps.I;
+            bool points = type.S == "points";
             for (int r = 0; r < height.I; r++)
                 for (int c = 0; c < width.I; c++)
-                    if ((rs > 0 && r % rs == 0) || (cs > 0 && c % cs == 0))
+                {
+                    bool onRow = rs > 0 && r % rs == 0, onColumn = cs > 0 && c % cs == 0;
+                    if (points ? onRow && onColumn : onRow || onColumn)
                         region.Add(r, c);
+                }
             regionGrid = One(region);
         }
 
@@ -92,10 +97,23 @@ namespace HalconDotNet
                 return !region.Contains(r - 1, c) || !region.Contains(r + 1, c) || !region.Contains(r, c - 1) || !region.Contains(r, c + 1);
             }));
 
-        /// <summary>"inner": the region's own border pixels, as a contour of points.</summary>
+        /// <summary>"inner": the region's own border pixels; "outer": the pixels just outside it (4-neighbours).</summary>
         public static void Boundary(HObject region, out HObject regionBorder, HTuple boundaryType)
         {
-            regionBorder = HObject.Of(RegionsOf(region).Select(r => (HIconic)Border(r)));
+            regionBorder = HObject.Of(RegionsOf(region).Select(r => (HIconic)(boundaryType.S == "outer" ? Outer(r) : Border(r))));
+        }
+
+        static HRegionData Outer(HRegionData region)
+        {
+            var outer = new HRegionData();
+            foreach (long k in region.Pixels)
+            {
+                int r = HRegionData.Row(k), c = HRegionData.Col(k);
+                foreach (var (dr, dc) in new[] { (-1, 0), (1, 0), (0, -1), (0, 1) })
+                    if (!region.Contains(r + dr, c + dc))
+                        outer.Add(r + dr, c + dc);
+            }
+            return outer;
         }
 
         public static void GetRegionPoints(HObject region, out HTuple rows, out HTuple columns)

@@ -15,6 +15,7 @@ namespace HalconDotNet
             { "parallelize_operators", new HTuple("true") },
             { "thread_num", new HTuple(Environment.ProcessorCount) },
             { "thread_pool", new HTuple("true") },
+            { "clip_region", new HTuple("true") },
         };
 
         public static void GetSystem(HTuple query, out HTuple information)
