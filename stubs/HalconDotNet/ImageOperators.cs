@@ -435,13 +435,12 @@ namespace HalconDotNet
             }));
         }
 
-        /// <summary>value * mult + add on the domain; byte images stay byte (clipped), others turn real as needed.</summary>
+        /// <summary>value * mult + add on the domain; the pixel type stays (values rounded and clipped to it).</summary>
         public static void ScaleImage(HObject image, out HObject imageScaled, HTuple mult, HTuple add)
         {
             imageScaled = HObject.Of(ImagesOf(image).Select(src =>
             {
-                bool integral = mult.D == Math.Round(mult.D) && add.D == Math.Round(add.D);
-                var dst = new HImageData(src.PixelType == "byte" || integral ? src.PixelType : "real", src.Width, src.Height, src.Channels.Length);
+                var dst = new HImageData(src.PixelType, src.Width, src.Height, src.Channels.Length);
                 dst.Domain = (HRegionData)src.Domain?.Copy();
                 foreach (long k in src.DomainPixels)
                 {

@@ -16,6 +16,23 @@ namespace Brarilia.Halcon.Tests
             return Pinned(pixels, ptr => new HImage("byte", width, height, ptr));
         }
 
+        public static HImage Uint2(int width, int height, Func<int, int, int> value)
+        {
+            var pixels = new ushort[width * height];
+            for (int r = 0; r < height; r++)
+                for (int c = 0; c < width; c++)
+                    pixels[r * width + c] = (ushort)value(r, c);
+            GCHandle handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
+            try
+            {
+                return new HImage("uint2", width, height, handle.AddrOfPinnedObject());
+            }
+            finally
+            {
+                handle.Free();
+            }
+        }
+
         /// <summary>A three-channel image from interleaved r, g, b values (width a multiple of 4).</summary>
         public static HImage Rgb(int width, int height, Func<int, int, byte[]> value)
         {
