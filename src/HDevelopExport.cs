@@ -137,7 +137,6 @@ namespace Brarilia.Halcon
             // Local control variables 
 
             HTuple hv_Mult = new HTuple(), hv_Add = new HTuple();
-            HTuple hv_Width = new HTuple(), hv_Height = new HTuple();
             // Initialize local and output iconic variables 
             HOperatorSet.GenEmptyObj(out ho_ContrastImage);
             HOperatorSet.GenEmptyObj(out ho_ImageScaled);
@@ -165,8 +164,6 @@ namespace Brarilia.Halcon
                     //Hue 170 (blue) for the lowest height down to 0 (red) for the highest
                     ho_ImageHue.Dispose();
                     HOperatorSet.ScaleImage(ho_ImageGray, out ho_ImageHue, -170.0 / 255.0, 170);
-                    hv_Width.Dispose(); hv_Height.Dispose();
-                    HOperatorSet.GetImageSize(ho_ImageGray, out hv_Width, out hv_Height);
                     ho_ImageConst.Dispose();
                     HOperatorSet.GenImageProto(ho_ImageGray, out ho_ImageConst, 255);
                     ho_ContrastImage.Dispose();
@@ -185,8 +182,6 @@ namespace Brarilia.Halcon
 
                 hv_Mult.Dispose();
                 hv_Add.Dispose();
-                hv_Width.Dispose();
-                hv_Height.Dispose();
 
                 return;
             }
@@ -199,8 +194,6 @@ namespace Brarilia.Halcon
 
                 hv_Mult.Dispose();
                 hv_Add.Dispose();
-                hv_Width.Dispose();
-                hv_Height.Dispose();
 
                 throw HDevExpDefaultException;
             }

@@ -6,6 +6,7 @@ using Brarilia.Common;
 using HalconDotNet;
 using Newtonsoft.Json;
 using Xunit;
+using static Brarilia.Halcon.Tests.TestImages;
 
 namespace Brarilia.Halcon.Tests
 {
@@ -19,20 +20,6 @@ namespace Brarilia.Halcon.Tests
                 Directory.Delete(m_dir, true);
         }
 
-        static HObject Image(int width, int height, byte value)
-        {
-            var pixels = Enumerable.Repeat(value, width * height).ToArray();
-            var handle = System.Runtime.InteropServices.GCHandle.Alloc(pixels, System.Runtime.InteropServices.GCHandleType.Pinned);
-            try
-            {
-                return new HImage("byte", width, height, handle.AddrOfPinnedObject());
-            }
-            finally
-            {
-                handle.Free();
-            }
-        }
-
         /// <summary>A dictionary with every kind of value the jobs use, one level nested.</summary>
         static HDictionaryNew Sample()
         {
@@ -42,7 +29,7 @@ namespace Brarilia.Halcon.Tests
             dict.Set("text", new HTuple("abc"));
             dict.Set("ints", new HTuple(1, 2, 3));
             dict.Set("mixed", new HTuple(new object[] { 1, "a", 2.5 }));
-            dict.Set("image", Image(4, 3, 9));
+            dict.Set("image", Gray(4, 3, (r, c) => 9));
             dict.Set("sub", "depth", new HTuple(1.25));
             return dict;
         }
@@ -97,7 +84,7 @@ namespace Brarilia.Halcon.Tests
             var dict = new HDictionary();
             dict.Set("parameter", "region", new HTuple(5));
             dict.Set("parameter", "width", new HTuple(8));
-            dict.Set("parameter", "mask", Image(2, 2, 1));
+            dict.Set("parameter", "mask", Gray(2, 2, (r, c) => 1));
 
             Assert.Equal(5, dict.GetDictTuple("parameter", "region").I);
             Assert.Equal(8, dict.GetTuple(new[] { "parameter", "width" }).I);
@@ -178,7 +165,7 @@ namespace Brarilia.Halcon.Tests
         public void DetectionValuesAndTerminalsListTuplesThenObjects()
         {
             var dict = new HDictionary();
-            dict.Set("image", Image(2, 2, 0));
+            dict.Set("image", Gray(2, 2, (r, c) => 0));
             dict.Set("area", new HTuple(12.5));
 
             DetectionValueInfomationCollection values = dict.ToDetectionValues();

@@ -7,30 +7,19 @@ namespace Brarilia.Halcon.Tests
     /// <summary>Images made for the tests through HALCON's own constructors.</summary>
     static class TestImages
     {
-        public static HImage Gray(int width, int height, Func<int, int, int> value)
-        {
-            var pixels = new byte[width * height];
-            for (int r = 0; r < height; r++)
-                for (int c = 0; c < width; c++)
-                    pixels[r * width + c] = (byte)value(r, c);
-            return Pinned(pixels, ptr => new HImage("byte", width, height, ptr));
-        }
+        public static HImage Gray(int width, int height, Func<int, int, int> value) =>
+            Pinned(Pixels(width, height, (r, c) => (byte)value(r, c)), ptr => new HImage("byte", width, height, ptr));
 
-        public static HImage Uint2(int width, int height, Func<int, int, int> value)
+        public static HImage Uint2(int width, int height, Func<int, int, int> value) =>
+            Pinned(Pixels(width, height, (r, c) => (ushort)value(r, c)), ptr => new HImage("uint2", width, height, ptr));
+
+        static T[] Pixels<T>(int width, int height, Func<int, int, T> value)
         {
-            var pixels = new ushort[width * height];
+            var pixels = new T[width * height];
             for (int r = 0; r < height; r++)
                 for (int c = 0; c < width; c++)
-                    pixels[r * width + c] = (ushort)value(r, c);
-            GCHandle handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
-            try
-            {
-                return new HImage("uint2", width, height, handle.AddrOfPinnedObject());
-            }
-            finally
-            {
-                handle.Free();
-            }
+                    pixels[r * width + c] = value(r, c);
+            return pixels;
         }
 
         /// <summary>A three-channel image from interleaved r, g, b values (width a multiple of 4).</summary>
@@ -45,7 +34,7 @@ namespace Brarilia.Halcon.Tests
             return image;
         }
 
-        static HImage Pinned(byte[] pixels, Func<IntPtr, HImage> make)
+        static HImage Pinned(Array pixels, Func<IntPtr, HImage> make)
         {
             GCHandle handle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
             try
