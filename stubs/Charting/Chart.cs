@@ -29,7 +29,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
     {
         public string Name { get; set; }
         public Axis AxisX { get; } = new Axis();
-        public Axis AxisY { get; } = new Axis();
     }
 
     public class Legend

@@ -163,31 +163,23 @@ namespace HalconDotNet
     public class HMouseEventArgs : EventArgs
     {
         public MouseButtons Button { get; }
-        public int Clicks { get; }
         /// <summary>Image column of the mouse.</summary>
         public double X { get; }
         /// <summary>Image row of the mouse.</summary>
         public double Y { get; }
-        public int Delta { get; }
 
-        public HMouseEventArgs(MouseButtons button, int clicks, double x, double y, int delta)
+        public HMouseEventArgs(MouseButtons button, double x, double y)
         {
             Button = button;
-            Clicks = clicks;
             X = x;
             Y = y;
-            Delta = delta;
         }
     }
-
-    public delegate void HMouseEventHandler(object sender, HMouseEventArgs e);
 
     /// <summary>A WinForms control holding an HWindow of its size; mouse moves are reported in image coordinates.</summary>
     public class HWindowControl : UserControl
     {
         public HWindow HalconWindow { get; }
-
-        public event HMouseEventHandler HMouseMove;
 
         public HWindowControl()
         {
@@ -207,7 +199,7 @@ namespace HalconDotNet
             HalconWindow.MouseCol = col;
             HalconWindow.MouseButton = (int)e.Button;
             base.OnMouseMove(e);
-            OnHMouseMove(new HMouseEventArgs(e.Button, e.Clicks, col, row, e.Delta));
+            OnHMouseMove(new HMouseEventArgs(e.Button, col, row));
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)
@@ -218,10 +210,8 @@ namespace HalconDotNet
             base.OnMouseWheel(e);
         }
 
-        protected virtual void OnHMouseMove(HMouseEventArgs e)
-        {
-            HMouseMove?.Invoke(this, e);
-        }
+        /// <summary>A mouse move over the window, in image coordinates.</summary>
+        protected virtual void OnHMouseMove(HMouseEventArgs e) { }
     }
 
     public static partial class HOperatorSet

@@ -53,14 +53,7 @@ namespace HalconDotNet
     {
         internal readonly List<HDevInterface> Procedures = new List<HDevInterface>();
 
-        public HDevProgram() { }
-
         public HDevProgram(string fileName)
-        {
-            LoadProgram(fileName);
-        }
-
-        public void LoadProgram(string fileName)
         {
             if (!File.Exists(fileName))
                 throw new HDevEngineException("Program file not found: " + fileName);
@@ -76,7 +69,6 @@ namespace HalconDotNet
             }
             if (document.Root == null || document.Root.Name != "hdevelop")
                 throw new HDevEngineException("Not an HDevelop program: " + fileName);
-            Procedures.Clear();
             Procedures.AddRange(document.Root.Elements("procedure").Select(p => new HDevInterface(p)));
         }
 
@@ -105,9 +97,7 @@ namespace HalconDotNet
 
         public HDevProcedureCall CreateCall() => new HDevProcedureCall(this);
 
-        public int GetInputIconicParamCount() => Interface.IconicInputs.Count;
         public int GetOutputIconicParamCount() => Interface.IconicOutputs.Count;
-        public int GetInputCtrlParamCount() => Interface.CtrlInputs.Count;
         public int GetOutputCtrlParamCount() => Interface.CtrlOutputs.Count;
 
         /// <summary>Parameter names are counted from 1.</summary>

@@ -246,12 +246,6 @@ namespace HalconDotNet
 
         public HObject ConcatObj(HObject other) => new HObject(Items.Concat(other.Items));
 
-        public HObject CopyObj(int index, int numObj)
-        {
-            int count = numObj < 0 ? Items.Count - index + 1 : numObj;
-            return new HObject(Items.Skip(index - 1).Take(count).Select(e => e.Copy()));
-        }
-
         public HObject Clone() => new HObject(Items.Select(e => e.Copy()));
 
         public virtual void Dispose() { }

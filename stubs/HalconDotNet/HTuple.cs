@@ -51,7 +51,6 @@ namespace HalconDotNet
             throw new HalconException("Wrong type of handle: " + what + " expected");
         }
 
-        public bool IsInitialized() { return Target != null; }
         public virtual void Dispose() { }
 
         public static implicit operator HTuple(HHandle handle) { return new HTuple(handle); }
@@ -68,11 +67,9 @@ namespace HalconDotNet
         public HTuple(int value) { Values = new object[] { value }; }
         public HTuple(long value) { Values = new object[] { value }; }
         public HTuple(double value) { Values = new object[] { value }; }
-        public HTuple(float value) { Values = new object[] { (double)value }; }
         public HTuple(bool value) { Values = new object[] { value ? 1 : 0 }; }
         public HTuple(string value) { Values = new object[] { value }; }
         public HTuple(HHandle value) { Values = new object[] { value }; }
-        public HTuple(IntPtr value) { Values = new object[] { value.ToInt64() }; }
         public HTuple(params int[] values) { Values = values.Cast<object>().ToArray(); }
         public HTuple(params long[] values) { Values = values.Cast<object>().ToArray(); }
         public HTuple(params double[] values) { Values = values.Cast<object>().ToArray(); }
@@ -218,7 +215,6 @@ namespace HalconDotNet
             set => Values = new object[] { value };
         }
         public HHandle H => First as HHandle ?? throw new HalconException("Handle expected, got " + Describe(First));
-        public object O => First;
 
         public double[] DArr { get => ToDArr(); set => Values = value.Cast<object>().ToArray(); }
         public int[] IArr { get => ToIArr(); set => Values = value.Cast<object>().ToArray(); }
@@ -229,7 +225,6 @@ namespace HalconDotNet
         public int[] ToIArr() => Values.Select(v => (int)ToLong(v)).ToArray();
         public long[] ToLArr() => Values.Select(ToLong).ToArray();
         public string[] ToSArr() => Values.Select((v, i) => StringAt(i)).ToArray();
-        public object[] ToOArr() => (object[])Values.Clone();
 
         public HTuple Clone() => new HTuple(this);
         public void Dispose() { }
@@ -307,7 +302,6 @@ namespace HalconDotNet
         public static HTuple operator -(HTuple a, HTuple b) => a.TupleSub(b);
         public static HTuple operator *(HTuple a, HTuple b) => a.TupleMult(b);
         public static HTuple operator /(HTuple a, HTuple b) => a.TupleDiv(b);
-        public static HTuple operator %(HTuple a, HTuple b) => a.TupleMod(b);
         public static HTuple operator -(HTuple a) => a.TupleNeg();
         #endregion
 
@@ -359,7 +353,6 @@ namespace HalconDotNet
                 throw new HalconException("Division by zero");
             return Arith(x, y, (p, q) => p / q, (p, q) => p / q);
         });
-        public HTuple TupleMod(HTuple b) => Elementwise(this, b, (x, y) => Integer(ToLong(x) % ToLong(y), x, y));
         public HTuple TupleFmod(HTuple b) => Elementwise(this, b, (x, y) => ToDouble(x) % ToDouble(y));
         public HTuple TupleNeg() => Map(v => Integral(v) ? Integer(-ToLong(v), v, v) : (object)(-ToDouble(v)));
 
@@ -393,8 +386,6 @@ namespace HalconDotNet
         public HTuple TupleNotEqual(HTuple b) => Bool(!ValuesEqual(this, b));
         public HTuple TupleLess(HTuple b) => Bool(CompareTuples(this, b) < 0);
         public HTuple TupleGreater(HTuple b) => Bool(CompareTuples(this, b) > 0);
-        public HTuple TupleLessEqual(HTuple b) => Bool(CompareTuples(this, b) <= 0);
-        public HTuple TupleGreaterEqual(HTuple b) => Bool(CompareTuples(this, b) >= 0);
 
         /// <summary>Lexicographic comparison, as the tuple comparison operators use it.</summary>
         static int CompareTuples(HTuple a, HTuple b)
@@ -409,19 +400,16 @@ namespace HalconDotNet
         }
 
         public HTuple TupleGreaterElem(HTuple b) => Elementwise(this, b, (x, y) => Compare(new HTuple(new[] { x }, true), new HTuple(new[] { y }, true)) > 0 ? 1 : 0);
-        public HTuple TupleLessElem(HTuple b) => Elementwise(this, b, (x, y) => Compare(new HTuple(new[] { x }, true), new HTuple(new[] { y }, true)) < 0 ? 1 : 0);
 
         public HTuple TupleAnd(HTuple b) => Elementwise(this, b, (x, y) => ToLong(x) != 0 && ToLong(y) != 0 ? 1 : 0);
         public HTuple TupleOr(HTuple b) => Elementwise(this, b, (x, y) => ToLong(x) != 0 || ToLong(y) != 0 ? 1 : 0);
         public HTuple TupleNot() => Map(v => ToLong(v) == 0 ? 1 : 0);
 
         public HTuple TupleFabs() => MapD(Math.Abs);
-        public HTuple TupleAbs() => Map(v => Integral(v) ? Integer(Math.Abs(ToLong(v)), v, v) : (object)Math.Abs(ToDouble(v)));
         public HTuple TupleSqrt() => MapD(Math.Sqrt);
         public HTuple TupleSin() => MapD(Math.Sin);
         public HTuple TupleCos() => MapD(Math.Cos);
         public HTuple TupleAcos() => MapD(Math.Acos);
-        public HTuple TupleAtan2(HTuple x) => Elementwise(this, x, (p, q) => Math.Atan2(ToDouble(p), ToDouble(q)));
         public HTuple TupleRad() => MapD(v => v * Math.PI / 180.0);
         public HTuple TupleDeg() => MapD(v => v * 180.0 / Math.PI);
         public HTuple TupleReal() => MapD(v => v);
@@ -550,7 +538,6 @@ namespace HalconDotNet
             }
         }
 
-        public int Length => m_items.Count;
         public void Dispose() { }
     }
 

@@ -24,8 +24,6 @@ namespace HalconDotNet
 
     public class HObjectModel3D : HHandle
     {
-        public HObjectModel3D() { Target = new HModel3DData(); }
-
         /// <summary>Another reference to the model behind the handle.</summary>
         public HObjectModel3D(HHandle handle) : base(handle) { }
 
