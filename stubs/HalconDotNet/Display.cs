@@ -192,11 +192,17 @@ namespace HalconDotNet
             HalconWindow?.SetWindowExtents(0, 0, Width, Height);
         }
 
-        protected override void OnMouseMove(MouseEventArgs e)
+        /// <summary>Records the mouse position in image coordinates, as GetMposition reports it.</summary>
+        void RecordMouse(MouseEventArgs e, out double row, out double col)
         {
-            HalconWindow.WindowToImage(e.Y, e.X, out double row, out double col);
+            HalconWindow.WindowToImage(e.Y, e.X, out row, out col);
             HalconWindow.MouseRow = row;
             HalconWindow.MouseCol = col;
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            RecordMouse(e, out double row, out double col);
             HalconWindow.MouseButton = (int)e.Button;
             base.OnMouseMove(e);
             OnHMouseMove(new HMouseEventArgs(e.Button, col, row));
@@ -204,9 +210,7 @@ namespace HalconDotNet
 
         protected override void OnMouseWheel(MouseEventArgs e)
         {
-            HalconWindow.WindowToImage(e.Y, e.X, out double row, out double col);
-            HalconWindow.MouseRow = row;
-            HalconWindow.MouseCol = col;
+            RecordMouse(e, out _, out _);
             base.OnMouseWheel(e);
         }
 

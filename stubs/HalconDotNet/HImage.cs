@@ -52,8 +52,7 @@ namespace HalconDotNet
 
         public void GetImageSize(out HTuple width, out HTuple height)
         {
-            width = new HTuple(Images.Select(i => i.Width).ToArray());
-            height = new HTuple(Images.Select(i => i.Height).ToArray());
+            HOperatorSet.GetImageSize(this, out width, out height);
         }
 
         public IntPtr GetImagePointer1(out string type, out int width, out int height)
