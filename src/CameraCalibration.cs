@@ -583,17 +583,17 @@ namespace Brarilia.Halcon
         {
 
             HTuple ObjInCamHomMat3D, X, Y, deg;
-            // The image point is taken onto the first eye-to-hand object plane in mm. It is then
+            // The image point is taken onto the first eye-to-hand object plane in metres. It is then
             // rotated about z and translated, and mapped back into the base through the inverted
             // hand-eye poses.
             HOperatorSet.PoseToHomMat3d(ObjInCamPose[0], out ObjInCamHomMat3D);
-            HOperatorSet.TupleDeg(Angle, out deg);
-            HOperatorSet.ImagePointsToWorldPlane(CamParamInner, ObjInCamPose[0], Row, Col, "mm", out X, out Y);
+            HOperatorSet.TupleRad(Angle, out deg);
+            HOperatorSet.ImagePointsToWorldPlane(CamParamInner, ObjInCamPose[0], Row, Col, "m", out X, out Y);
 
             HTuple Qt;
             HOperatorSet.HomMat3dIdentity(out HTuple Qh);
             HOperatorSet.HomMat3dRotate(Qh, deg, "z", 0, 0, 0, out Qt);
-            HOperatorSet.HomMat3dTranslate(Qt, Y, X, 0, out HTuple Qr);
+            HOperatorSet.HomMat3dTranslate(Qt, X, Y, 0, out HTuple Qr);
             HOperatorSet.HomMat3dCompose(ObjInCamHomMat3D, Qr, out HTuple g);
             HOperatorSet.HomMat3dToPose(g, out HTuple es);
             HTuple BaseInCamPose;

@@ -182,21 +182,28 @@ namespace HalconDotNet
             });
         }
 
+        /// <summary>One circle (arc) for each row, column and radius; a single value serves every circle.</summary>
         public static void GenCircleContourXld(out HObject contCircle, HTuple row, HTuple column, HTuple radius, HTuple startPhi,
             HTuple endPhi, HTuple pointOrder, HTuple resolution)
         {
-            double step = Math.Max(resolution.D, 0.01) / Math.Max(radius.D, 1e-9);
-            double from = startPhi.D, to = endPhi.D, sign = pointOrder.S == "negative" ? -1 : 1;
-            int n = Math.Max(2, (int)Math.Ceiling(Math.Abs(to - from) / step) + 1);
-            var rows = new double[n];
-            var cols = new double[n];
-            for (int i = 0; i < n; i++)
+            int count = Math.Max(row.Length, Math.Max(column.Length, radius.Length));
+            contCircle = HObject.Of(Enumerable.Range(0, count).Select(k =>
             {
-                double phi = from + sign * Math.Abs(to - from) * i / (n - 1);
-                rows[i] = row.D - radius.D * Math.Sin(phi);
-                cols[i] = column.D + radius.D * Math.Cos(phi);
-            }
-            contCircle = One(new HXldData(rows, cols));
+                double r = row.DoubleAt(row.Length == 1 ? 0 : k), c = column.DoubleAt(column.Length == 1 ? 0 : k);
+                double rad = radius.DoubleAt(radius.Length == 1 ? 0 : k);
+                double step = Math.Max(resolution.D, 0.01) / Math.Max(rad, 1e-9);
+                double from = startPhi.D, to = endPhi.D, sign = pointOrder.S == "negative" ? -1 : 1;
+                int n = Math.Max(2, (int)Math.Ceiling(Math.Abs(to - from) / step) + 1);
+                var rows = new double[n];
+                var cols = new double[n];
+                for (int i = 0; i < n; i++)
+                {
+                    double phi = from + sign * Math.Abs(to - from) * i / (n - 1);
+                    rows[i] = r - rad * Math.Sin(phi);
+                    cols[i] = c + rad * Math.Cos(phi);
+                }
+                return (HIconic)new HXldData(rows, cols);
+            }));
         }
 
         public static void GenRectangle2ContourXld(out HObject rectangle, HTuple row, HTuple column, HTuple phi, HTuple length1, HTuple length2)

@@ -118,6 +118,33 @@ namespace Brarilia.Halcon.Tests
         }
 
         [Fact]
+        public void RectificationScaleIsTheSmallestPixelOnATiltedPlate()
+        {
+            var calibration = Calibration();
+            HTuple plate = Pose(0, 0, 0.5, -30, 20, 0);
+            for (int i = 0; i < 3; i++)
+                calibration.CamParamOutter.Add(plate);
+            calibration.CameraCalibType = 1;
+            calibration.init();
+
+            // The world length of a one-pixel step, shortest over the directions, every 10 pixels.
+            var points = Enumerable.Range(0, 49).SelectMany(r => Enumerable.Range(0, 65)
+                .Select(c => (r: Math.Min(r * 10, 479.0), c: Math.Min(c * 10, 639.0)))).ToArray();
+            HOperatorSet.ImagePointsToWorldPlane(Camera, plate, points.Select(p => p.r).ToArray(),
+                points.Select(p => p.c).ToArray(), "m", out HTuple x, out HTuple y);
+            double smallest = double.MaxValue;
+            for (int k = 0; k < 36; k++)
+            {
+                double phi = k * Math.PI / 36;
+                HOperatorSet.ImagePointsToWorldPlane(Camera, plate, points.Select(p => p.r + Math.Sin(phi)).ToArray(),
+                    points.Select(p => p.c + Math.Cos(phi)).ToArray(), "m", out HTuple xs, out HTuple ys);
+                for (int i = 0; i < points.Length; i++)
+                    smallest = Math.Min(smallest, Math.Sqrt(Math.Pow(xs[i].D - x[i].D, 2) + Math.Pow(ys[i].D - y[i].D, 2)));
+            }
+            Assert.InRange(calibration.MappingScale.D, smallest * 0.99, smallest * 1.01);
+        }
+
+        [Fact]
         public void EyeInHandCalibrationGivesTheToolPoses()
         {
             var calibration = Calibration();
@@ -167,6 +194,15 @@ namespace Brarilia.Halcon.Tests
 
                 calibration.GetToolInBasePoseEyeToHand(240, 320, 0, out HTuple toolInBase);
                 AssertPose(ToolPoses[0], toolInBase);
+                // (300, 400) lies 60 rows and 80 columns off the centre: (0.026, 0.0195) m on the
+                // plate 1 m away. The tool goes there, turned 30 degrees about the plate's z axis.
+                calibration.GetToolInBasePoseEyeToHand(300, 400, 30, out toolInBase);
+                HOperatorSet.PoseCompose(calibration.ObjInCamPose[0], Pose(0.026, 0.0195, 0, 0, 0, 30), out HTuple targetInCam);
+                HOperatorSet.PoseInvert(calibration.BaseInCamPoseEye2Hand, out HTuple camInBase);
+                HOperatorSet.PoseCompose(camInBase, targetInCam, out HTuple targetInBase);
+                HOperatorSet.PoseInvert(calibration.ObjInToolPoseEye2Hand, out HTuple toolInObj);
+                HOperatorSet.PoseCompose(targetInBase, toolInObj, out HTuple expected);
+                AssertPose(expected, toolInBase);
             }
         }
 
