@@ -285,7 +285,7 @@ namespace HalconDotNet
         public static void GetDictTuple(HTuple dictHandle, HTuple key, out HTuple tuple)
         {
             string name = KeysOf(key).Single();
-            tuple = Dict(dictHandle).Get(name) as HTuple ?? throw new HalconException("Key '" + name + "' holds an object, not a tuple");
+            tuple = new HTuple(Dict(dictHandle).Get(name) as HTuple ?? throw new HalconException("Key '" + name + "' holds an object, not a tuple"));
         }
 
         public static void GetDictObject(out HObject obj, HTuple dictHandle, HTuple key)

@@ -90,11 +90,14 @@ namespace HalconDotNet
             Buffer = new HImageData("byte", WindowWidth, WindowHeight, 3);
         }
 
-        /// <summary>Image row and column of a window pixel, through the part.</summary>
+        /// <summary>
+        /// Image row and column of a window position, through the part; as in HALCON, pixel
+        /// centres lie at whole numbers, so pixel (r, c) covers r - 0.5 .. r + 0.5.
+        /// </summary>
         internal void WindowToImage(double y, double x, out double row, out double col)
         {
-            row = Row1 + y * (Row2 - Row1 + 1) / WindowHeight;
-            col = Col1 + x * (Col2 - Col1 + 1) / WindowWidth;
+            row = Row1 - 0.5 + y * (Row2 - Row1 + 1) / WindowHeight;
+            col = Col1 - 0.5 + x * (Col2 - Col1 + 1) / WindowWidth;
         }
 
         /// <summary>Images are copied into the buffer, regions filled (or their border, in margin mode) in the set colour.</summary>
@@ -111,34 +114,35 @@ namespace HalconDotNet
             }
         }
 
-        void CopyImage(HImageData image)
+        /// <summary>Each window pixel (its buffer index) with the image pixel shown there.</summary>
+        IEnumerable<(int index, int row, int col)> WindowPixels()
         {
             for (int y = 0; y < WindowHeight; y++)
                 for (int x = 0; x < WindowWidth; x++)
                 {
                     WindowToImage(y, x, out double row, out double col);
-                    int r = (int)Math.Floor(row), c = (int)Math.Floor(col);
-                    if (!image.InDomain(r, c))
-                        continue;
-                    for (int ch = 0; ch < 3; ch++)
-                        Buffer.Set(ch, y * WindowWidth + x, image.Get(image.Channels.Length == 3 ? ch : 0, r * image.Width + c));
+                    yield return (y * WindowWidth + x, (int)Math.Floor(row + 0.5), (int)Math.Floor(col + 0.5));
                 }
+        }
+
+        void CopyImage(HImageData image)
+        {
+            foreach (var (i, r, c) in WindowPixels())
+                if (image.InDomain(r, c))
+                    for (int ch = 0; ch < 3; ch++)
+                        Buffer.Set(ch, i, image.Get(image.Channels.Length == 3 ? ch : 0, r * image.Width + c));
         }
 
         void FillRegion(HRegionData region)
         {
             Color color = ParseColor(Color);
-            double sy = WindowHeight / (Row2 - Row1 + 1), sx = WindowWidth / (Col2 - Col1 + 1);
-            foreach (long k in region.Pixels)
-            {
-                int y = (int)Math.Floor((HRegionData.Row(k) - Row1) * sy), x = (int)Math.Floor((HRegionData.Col(k) - Col1) * sx);
-                if (y < 0 || x < 0 || y >= WindowHeight || x >= WindowWidth)
-                    continue;
-                int i = y * WindowWidth + x;
-                Buffer.Set(0, i, color.R);
-                Buffer.Set(1, i, color.G);
-                Buffer.Set(2, i, color.B);
-            }
+            foreach (var (i, r, c) in WindowPixels())
+                if (region.Contains(r, c))
+                {
+                    Buffer.Set(0, i, color.R);
+                    Buffer.Set(1, i, color.G);
+                    Buffer.Set(2, i, color.B);
+                }
         }
 
         /// <summary>A colour name or "#rrggbb[aa]".</summary>

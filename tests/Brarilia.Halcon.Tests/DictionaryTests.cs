@@ -50,7 +50,12 @@ namespace Brarilia.Halcon.Tests
         [Fact]
         public void ValuesAreStoredAndReadBack()
         {
-            AssertSample(Sample());
+            HDictionaryNew dict = Sample();
+            AssertSample(dict);
+            // A tuple read is a copy: changing it leaves the dictionary as it was.
+            HTuple ints = dict.GetTuple("ints");
+            ints[0] = 99;
+            Assert.Equal(new[] { 1, 2, 3 }, dict.GetTuple("ints").IArr);
         }
 
         [Fact]

@@ -157,6 +157,35 @@ namespace Brarilia.Halcon.Tests
 
             display.Move(2, 2, MouseButtons.Left);
             Assert.Equal("8*4  (1,1)  [300]", LabelText(position));
+
+            // Zoomed in, the pixel reported is the one the window shows under the pointer, up to
+            // the last row and column shown.
+            display.AutoDisplay = AutoDisplayMode.Full;
+            display.Image = Rgb(100, 100, (r, c) => new byte[] { (byte)r, (byte)c, 5 });
+            HImage shown = display.Dump();
+            foreach (var (x, y) in new[] { (100, 60), (790, 395) })
+            {
+                display.Move(x, y);
+                int[] pixel = Gray(shown, y, x).ToIArr();
+                Assert.Equal($"100*100  ({pixel[0]},{pixel[1]})  [{pixel[0]},{pixel[1]},5]", LabelText(position));
+            }
+        }
+
+        [Fact]
+        public void RegionsFillEveryWindowPixelOfTheirImagePixels()
+        {
+            var display = new Display { AutoDisplay = AutoDisplayMode.Full, Image = Rgb(100, 100, (r, c) => new byte[] { (byte)r, (byte)c, 5 }) };
+            HImage image = display.Dump();
+            HOperatorSet.GenRectangle1(out HObject region, 10, 20, 19, 39);
+            display.Display(region, "red", "box");
+            HImage shown = display.Dump();
+            for (int y = 0; y < 100; y++)
+                for (int x = 0; x < 400; x++)
+                {
+                    int[] under = Gray(image, y, x).ToIArr();
+                    bool inside = under[0] >= 10 && under[0] <= 19 && under[1] >= 20 && under[1] <= 39 && under[2] == 5;
+                    Assert.Equal(inside ? new[] { 255, 0, 0 } : under, Gray(shown, y, x).ToIArr());
+                }
         }
 
         [Fact]
