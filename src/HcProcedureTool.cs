@@ -23,8 +23,10 @@ namespace Brarilia.Halcon
         /// </summary>
         public string GenProcedureParamsName { get; set; }
 
+        [Newtonsoft.Json.JsonIgnore]
         public HDevProcedure Procedure { get; protected set; }
 
+        [Newtonsoft.Json.JsonIgnore]
         public HDevProcedure ParamsProcedure { get; protected set; }
 
         /// <summary>

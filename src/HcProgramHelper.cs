@@ -86,9 +86,12 @@ namespace Brarilia.Halcon
             // Existing file takes priority over the stored byte stream.
             if (File.Exists(FilePath))
             {
-                // 如果加密状态一样直接COPY文件
+                // 如果加密状态一样直接COPY文件; the file itself is already the target
                 if (this.IsEncryption == isEncryption)
-                    File.Copy(this.FilePath, targetFilepath, true);
+                {
+                    if (!string.Equals(Path.GetFullPath(this.FilePath), Path.GetFullPath(targetFilepath), StringComparison.OrdinalIgnoreCase))
+                        File.Copy(this.FilePath, targetFilepath, true);
+                }
                 else if (isEncryption)
                     HdevProgramFileSaveasEncrypt(FilePath, targetFilepath);
                 else

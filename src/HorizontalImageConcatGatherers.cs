@@ -199,7 +199,7 @@ namespace Brarilia.Halcon
                     new HTuple(0, 0),      // Row1
                     new HTuple(0, (int)columnRight),      // Col1
                     new HTuple(leftHeight, rightHeight),      // Row2
-                    new HTuple(columnLeft, leftWidth),      // Col2
+                    new HTuple(columnLeft, rightWidth),      // Col2
                     leftWidth + rightWidth,      // Width
                     new HTuple(rightHeight));
 

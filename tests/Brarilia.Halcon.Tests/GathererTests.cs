@@ -36,7 +36,7 @@ namespace Brarilia.Halcon.Tests
         public void TwoSidesAreJoinedSideBySide()
         {
             Source("left", Gray(4, 6, (r, c) => 10 + r));
-            Source("right", Gray(4, 6, (r, c) => 100 + r * 10 + c));
+            Source("right", Gray(8, 6, (r, c) => 100 + r * 10 + c));
             var joining = new HorizontalImageConcatGatherers();
             joining.GatherersLeft.Name = "left";
             joining.GatherersLeft.Column = 4;
@@ -49,9 +49,10 @@ namespace Brarilia.Halcon.Tests
 
             var joined = (HImage)Assert.Single(results).Data;
             Assert.True(results[0].Result);
-            Assert.Equal(new[] { 8, 6 }, Size(joined));
+            Assert.Equal(new[] { 12, 6 }, Size(joined));
             Assert.Equal(15, Gray(joined, 5, 3).I);
             Assert.Equal(151, Gray(joined, 5, 5).I);
+            Assert.Equal(157, Gray(joined, 5, 11).I);
         }
 
         [Fact]

@@ -98,6 +98,11 @@ namespace Brarilia.Halcon.Tests
             string copy = PathOf("copy.hdev");
             loaded.SaveToFile(copy, true);
             Assert.Equal(File.ReadAllBytes(encrypted), File.ReadAllBytes(copy));
+
+            // Saved onto the file it came from, the program stays as it was and loads again.
+            loaded.SaveToFile();
+            Assert.Equal(File.ReadAllBytes(copy), File.ReadAllBytes(encrypted));
+            Assert.Equal(Procedures, new HcProgramHelper(encrypted, true).GetLocalProcedureNames());
         }
 
         [Fact]
@@ -137,6 +142,11 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal("detect", withoutParams.Procedure.Name);
             Assert.Null(withoutParams.ParamsProcedure);
             Assert.Null(absent.Procedure);
+            // A tool's settings go to JSON without its engine procedures.
+            var json = Newtonsoft.Json.Linq.JObject.FromObject(withParams);
+            Assert.Equal("detect_params", (string)json["GenProcedureParamsName"]);
+            Assert.Null(json["Procedure"]);
+            Assert.Null(json["ParamsProcedure"]);
 
             NCollection<Tool> tools = factory.Tools;
             Assert.Equal(new Tool[] { withParams, withoutParams, absent }, tools);
