@@ -117,12 +117,6 @@ namespace Brarilia.Common.Task
     public class GatherersItem : NameObject
     {
         public IImageGatherers Gatherers { get; protected set; }
-
-        public GatherersItem(IImageGatherers gatherers)
-        {
-            Gatherers = gatherers;
-            Name = gatherers.Name;
-        }
     }
 
     /// <summary>The gatherers of a program, looked up by name.</summary>

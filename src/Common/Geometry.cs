@@ -11,8 +11,6 @@ namespace Brarilia.Common
         public double Row => Y;
         public double Column => X;
 
-        public Point2d() { }
-
         public Point2d(double x, double y)
         {
             X = x;
@@ -45,13 +43,6 @@ namespace Brarilia.Common
         public double X { get; set; }
         public double Y { get; set; }
         public double Radius { get; set; }
-
-        public Circle2d(double x, double y, double radius)
-        {
-            X = x;
-            Y = y;
-            Radius = radius;
-        }
     }
 
     /// <summary>An axis-parallel rectangle; X and Y are its top-left corner.</summary>
@@ -61,14 +52,6 @@ namespace Brarilia.Common
         public double Y { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-
-        public Rectangle2d(double x, double y, double width, double height)
-        {
-            X = x;
-            Y = y;
-            Width = width;
-            Height = height;
-        }
     }
 
     /// <summary>A rectangle turned by Radian about its centre (X, Y).</summary>

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace Brarilia.Common
 {
-    public enum LogLevel { Debug, Info, Notice, Warning, Error, Fatal }
+    public enum LogLevel { Notice, Error, Fatal }
 
     /// <summary>Writes log entries to the trace listeners.</summary>
     public static class LogManage

@@ -11,7 +11,6 @@ namespace System.Windows.Forms.DataVisualization.Charting
 {
     public enum SeriesChartType
     {
-        Line,
         StepLine
     }
 
@@ -125,8 +124,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
                 var path = points.Take(1).ToList();
                 for (int i = 1; i < points.Count; i++)
                 {
-                    if (series.ChartType == SeriesChartType.StepLine)
-                        path.Add(new PointF(points[i].X, points[i - 1].Y));
+                    path.Add(new PointF(points[i].X, points[i - 1].Y));
                     path.Add(points[i]);
                 }
                 using (var pen = new Pen(series.Color, 2))

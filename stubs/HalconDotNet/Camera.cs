@@ -63,13 +63,9 @@ namespace HalconDotNet
                 throw new HalconException("Wrong pose: " + pose);
             double[] p = pose.ToDArr();
             double a = p[3] * Math.PI / 180, b = p[4] * Math.PI / 180, g = p[5] * Math.PI / 180;
-            double[] rot;
-            switch ((int)p[6])
-            {
-                case 0: rot = Mul3(Mul3(Rotation("x", a), Rotation("y", b)), Rotation("z", g)); break;
-                case 2: rot = Mul3(Mul3(Rotation("z", g), Rotation("y", b)), Rotation("x", a)); break;
-                default: throw new HalconException("Pose type not supported by the stand-in: " + p[6]);
-            }
+            if ((int)p[6] != 0)
+                throw new HalconException("Pose type not supported by the stand-in: " + p[6]);
+            double[] rot = Mul3(Mul3(Rotation("x", a), Rotation("y", b)), Rotation("z", g));
             rot[3] = p[0];
             rot[7] = p[1];
             rot[11] = p[2];
@@ -106,9 +102,9 @@ namespace HalconDotNet
         public static void CreatePose(HTuple transX, HTuple transY, HTuple transZ, HTuple rotX, HTuple rotY, HTuple rotZ,
             HTuple orderOfTransform, HTuple orderOfRotation, HTuple viewOfTransform, out HTuple pose)
         {
-            if (orderOfTransform.S != "Rp+T" || viewOfTransform.S != "point" || (orderOfRotation.S != "gba" && orderOfRotation.S != "abg"))
+            if (orderOfTransform.S != "Rp+T" || viewOfTransform.S != "point" || orderOfRotation.S != "gba")
                 throw new HalconException("Pose representation not supported by the stand-in");
-            pose = new HTuple(new object[] { transX.D, transY.D, transZ.D, rotX.D, rotY.D, rotZ.D, orderOfRotation.S == "gba" ? 0 : 2 }, true);
+            pose = new HTuple(new object[] { transX.D, transY.D, transZ.D, rotX.D, rotY.D, rotZ.D, 0 }, true);
         }
 
         public static void ConvertPoseType(HTuple poseIn, HTuple orderOfTransform, HTuple orderOfRotation, HTuple viewOfTransform, out HTuple poseOut)
@@ -277,8 +273,8 @@ namespace HalconDotNet
         }
 
         /// <summary>
-        /// The screw of a unit dual quaternion: axis direction, moment of the axis ("moment") or a
-        /// point on it ("point"), rotation angle (radians) and translation along the axis.
+        /// The screw of a unit dual quaternion: axis direction, moment of the axis ("moment"),
+        /// rotation angle (radians) and translation along the axis.
         /// </summary>
         public static void DualQuatToScrew(HTuple dualQuaternion, HTuple screwFormat, out HTuple axisDirectionX, out HTuple axisDirectionY,
             out HTuple axisDirectionZ, out HTuple axisMomentOrPointX, out HTuple axisMomentOrPointY, out HTuple axisMomentOrPointZ,
@@ -306,8 +302,6 @@ namespace HalconDotNet
                 double c = Math.Cos(angle / 2);
                 m = new[] { (d[1] - shift / 2 * c * l[0]) / s, (d[2] - shift / 2 * c * l[1]) / s, (d[3] - shift / 2 * c * l[2]) / s };
             }
-            if (screwFormat.S == "point")
-                m = new[] { l[1] * m[2] - l[2] * m[1], l[2] * m[0] - l[0] * m[2], l[0] * m[1] - l[1] * m[0] };
             axisDirectionX = new HTuple(l[0]);
             axisDirectionY = new HTuple(l[1]);
             axisDirectionZ = new HTuple(l[2]);
@@ -369,7 +363,7 @@ namespace HalconDotNet
             }
         }
 
-        /// <summary>Factor from metres to the unit ("m", "cm", "mm", "um", "microns", or a number: metres per unit).</summary>
+        /// <summary>Factor from metres to the unit ("m", "mm", or a number: metres per unit).</summary>
         static double UnitFactor(HTuple scale)
         {
             if (scale.Length == 1 && scale.IsNumber(0))
@@ -377,9 +371,7 @@ namespace HalconDotNet
             switch (scale.S)
             {
                 case "m": return 1;
-                case "cm": return 100;
                 case "mm": return 1000;
-                case "um": case "microns": case "µm": return 1e6;
             }
             throw new HalconException("Wrong scale: " + scale);
         }

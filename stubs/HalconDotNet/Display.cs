@@ -1,5 +1,5 @@
 // Stand-in for MVTec HALCON's windows (HalconDotNet). HALCON's window is a renderer and is not
-// rebuilt: HWindow keeps its part, extents, colour, draw mode and font and maps mouse positions
+// rebuilt: HWindow keeps its part, extents, colour and draw mode and maps mouse positions
 // to image coordinates; nothing is painted on screen. Each window keeps an image of its extents
 // (what a "buffer" window holds, and what DumpWindowImage gives): images are copied in, regions
 // filled in the set colour; text and contours are not drawn. Drawing objects keep their
@@ -18,12 +18,9 @@ namespace HalconDotNet
         internal int WindowWidth, WindowHeight;
         internal string Color = "white";
         internal string DrawMode = "fill";
-        internal string Font = "";
-        internal double LineWidth = 1;
         internal HImageData Buffer;
         internal double MouseRow, MouseCol;
         internal int MouseButton;
-        internal readonly List<HTuple> DrawingObjects = new List<HTuple>();
 
         public HWindow() { Target = this; }
 
@@ -74,9 +71,9 @@ namespace HalconDotNet
             DrawMode = mode;
         }
 
-        public void SetFont(string font) { Font = font; }
+        public void SetFont(string font) { }
 
-        public void SetLineWidth(double width) { LineWidth = width; }
+        public void SetLineWidth(double width) { }
 
         /// <summary>Text is not drawn; its colour must be one the window knows.</summary>
         public void DispText(HTuple text, HTuple coordSystem, HTuple row, HTuple column, HTuple color, HTuple genParamName, HTuple genParamValue)
@@ -224,14 +221,9 @@ namespace HalconDotNet
 
     public static partial class HOperatorSet
     {
-        internal static readonly Dictionary<string, HTuple> WindowAttributes = new Dictionary<string, HTuple>();
-
         static HWindow Window(HTuple handle) => handle.H.Get<HWindow>("window");
 
-        public static void SetWindowAttr(HTuple attributeName, HTuple attributeValue)
-        {
-            WindowAttributes[attributeName.S] = attributeValue;
-        }
+        public static void SetWindowAttr(HTuple attributeName, HTuple attributeValue) { }
 
         public static void SetPart(HTuple windowHandle, HTuple row1, HTuple column1, HTuple row2, HTuple column2)
         {
@@ -295,13 +287,12 @@ namespace HalconDotNet
         public static void AttachDrawingObjectToWindow(HTuple windowHandle, HTuple drawID)
         {
             Drawing(drawID);
-            Window(windowHandle).DrawingObjects.Add(drawID);
+            Window(windowHandle);
         }
 
         public static void DetachDrawingObjectFromWindow(HTuple windowHandle, HTuple drawID)
         {
-            HWindow window = Window(windowHandle);
-            window.DrawingObjects.RemoveAll(d => d.H == drawID.H);
+            Window(windowHandle);
         }
         #endregion
     }

@@ -29,9 +29,6 @@ namespace HalconDotNet
             Elements = image.Elements;
         }
 
-        protected HImage(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
-            : base(info, context) { }
-
         internal HImageData Data => Images.First();
 
         internal System.Collections.Generic.IEnumerable<HImageData> Images => All<HImageData>("image");

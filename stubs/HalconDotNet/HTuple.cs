@@ -24,9 +24,7 @@ namespace HalconDotNet
     [Serializable]
     public class HalconException : Exception
     {
-        public HalconException() { }
         public HalconException(string message) : base(message) { }
-        public HalconException(string message, Exception inner) : base(message, inner) { }
         protected HalconException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 
         public void ToHTuple(out HTuple exception)
@@ -67,34 +65,14 @@ namespace HalconDotNet
         public HTuple(int value) { Values = new object[] { value }; }
         public HTuple(long value) { Values = new object[] { value }; }
         public HTuple(double value) { Values = new object[] { value }; }
-        public HTuple(bool value) { Values = new object[] { value ? 1 : 0 }; }
         public HTuple(string value) { Values = new object[] { value }; }
         public HTuple(HHandle value) { Values = new object[] { value }; }
         public HTuple(params int[] values) { Values = values.Cast<object>().ToArray(); }
         public HTuple(params long[] values) { Values = values.Cast<object>().ToArray(); }
         public HTuple(params double[] values) { Values = values.Cast<object>().ToArray(); }
         public HTuple(params string[] values) { Values = values.Cast<object>().ToArray(); }
-        public HTuple(params HHandle[] values) { Values = values.Cast<object>().ToArray(); }
         public HTuple(HTuple tuple) { Values = tuple == null ? new object[0] : (object[])tuple.Values.Clone(); }
         public HTuple(params HTuple[] tuples) { Values = tuples.SelectMany(t => t.Values).ToArray(); }
-        public HTuple(params object[] values)
-        {
-            Values = values.SelectMany(v => v is HTuple t ? t.Values : new[] { Normalise(v) }).ToArray();
-        }
-
-        static object Normalise(object v)
-        {
-            switch (v)
-            {
-                case int _: case long _: case double _: case string _: case HHandle _: return v;
-                case float f: return (double)f;
-                case short s: return (int)s;
-                case byte b: return (int)b;
-                case bool b: return b ? 1 : 0;
-                case IntPtr p: return p.ToInt64();
-            }
-            throw new HalconException("Type not allowed in a tuple: " + v?.GetType());
-        }
 
         protected HTuple(SerializationInfo info, StreamingContext context)
         {
@@ -226,7 +204,6 @@ namespace HalconDotNet
         public long[] ToLArr() => Values.Select(ToLong).ToArray();
         public string[] ToSArr() => Values.Select((v, i) => StringAt(i)).ToArray();
 
-        public HTuple Clone() => new HTuple(this);
         public void Dispose() { }
 
         public override string ToString()
@@ -258,22 +235,10 @@ namespace HalconDotNet
 
         #region conversions and operators
         public static implicit operator HTuple(int value) => new HTuple(value);
-        public static implicit operator HTuple(long value) => new HTuple(value);
         public static implicit operator HTuple(double value) => new HTuple(value);
         public static implicit operator HTuple(string value) => new HTuple(value);
-        public static implicit operator HTuple(bool value) => new HTuple(value);
-        public static implicit operator HTuple(int[] values) => new HTuple(values);
-        public static implicit operator HTuple(long[] values) => new HTuple(values);
-        public static implicit operator HTuple(double[] values) => new HTuple(values);
-        public static implicit operator HTuple(string[] values) => new HTuple(values);
         public static implicit operator string(HTuple t) => t?.S;
         public static explicit operator int(HTuple t) => t.I;
-        public static explicit operator long(HTuple t) => t.L;
-        public static explicit operator double(HTuple t) => t.D;
-        public static explicit operator bool(HTuple t) => t.L != 0;
-        public static explicit operator double[](HTuple t) => t.ToDArr();
-        public static explicit operator int[](HTuple t) => t.ToIArr();
-        public static explicit operator string[](HTuple t) => t.ToSArr();
 
         public static bool operator true(HTuple t) => t.Length > 0 && ToDouble(t.First) != 0;
         public static bool operator false(HTuple t) => !(t.Length > 0 && ToDouble(t.First) != 0);
@@ -285,8 +250,6 @@ namespace HalconDotNet
             return ValuesEqual(a, b);
         }
         public static bool operator !=(HTuple a, HTuple b) => !(a == b);
-        public static bool operator <(HTuple a, HTuple b) => Compare(a, b) < 0;
-        public static bool operator >(HTuple a, HTuple b) => Compare(a, b) > 0;
         public static bool operator <=(HTuple a, HTuple b) => Compare(a, b) <= 0;
         public static bool operator >=(HTuple a, HTuple b) => Compare(a, b) >= 0;
 
@@ -458,7 +421,7 @@ namespace HalconDotNet
             return Map(v => FormatValue(v, f));
         }
 
-        /// <summary>Formats a value as HALCON's tuple_string does for the common C-like formats (".3f", "d", "s").</summary>
+        /// <summary>Formats a value as HALCON's tuple_string does for integer ("2d") and string formats.</summary>
         static string FormatValue(object v, string f)
         {
             char kind = f.Length > 0 ? f[f.Length - 1] : 's';
@@ -470,9 +433,6 @@ namespace HalconDotNet
             string text;
             switch (kind)
             {
-                case 'f': text = ToDouble(v).ToString("F" + (precision < 0 ? 6 : precision), CultureInfo.InvariantCulture); break;
-                case 'e': text = ToDouble(v).ToString((precision < 0 ? "0.000000" : "0." + new string('0', precision)) + "e+00", CultureInfo.InvariantCulture); break;
-                case 'g': text = ToDouble(v).ToString("G" + (precision < 0 ? 6 : Math.Max(precision, 1)), CultureInfo.InvariantCulture); break;
                 case 'd': case 'i': text = ToLong(v).ToString(CultureInfo.InvariantCulture); break;
                 default: text = Str(v); if (precision >= 0 && text.Length > precision) text = text.Substring(0, precision); break;
             }

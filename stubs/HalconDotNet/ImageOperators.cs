@@ -57,8 +57,8 @@ namespace HalconDotNet
             HTuple startColumn, HTuple bitsPerChannel, HTuple bitShift)
         {
             string format = colorFormat.S;
-            int bytesPerPixel = format.Length;
-            if (type.S != "byte" || !(format == "rgb" || format == "bgr" || format == "rgbx" || format == "bgrx"))
+            const int bytesPerPixel = 3;
+            if (type.S != "byte" || !(format == "rgb" || format == "bgr"))
                 throw new HalconException("Color format not supported: " + format);
             int width = originalWidth.I, height = originalHeight.I;
             int outWidth = imageWidth.I > 0 ? imageWidth.I : width, outHeight = imageHeight.I > 0 ? imageHeight.I : height;
@@ -70,7 +70,7 @@ namespace HalconDotNet
             byte[] source = new byte[rowBytes * height];
             Marshal.Copy(pixelPointer, source, 0, source.Length);
             var data = new HImageData("byte", outWidth, outHeight, 3);
-            int[] order = format.StartsWith("bgr") ? new[] { 2, 1, 0 } : new[] { 0, 1, 2 };
+            int[] order = format == "bgr" ? new[] { 2, 1, 0 } : new[] { 0, 1, 2 };
             for (int r = 0; r < outHeight; r++)
                 for (int c = 0; c < outWidth; c++)
                 {

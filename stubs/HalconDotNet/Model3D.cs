@@ -1,12 +1,9 @@
 // Stand-in for MVTec HALCON's 3D types (HalconDotNet): object models as point sets that keep
 // their pixel mapping, poses and camera parameters as tuples, and the bookkeeping of 3D scenes
-// (cameras, instances, parameters, poses). 3D rendering is not rebuilt.
+// (cameras, instance indices, parameters). 3D rendering is not rebuilt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
-
-[assembly: InternalsVisibleTo("Brarilia.Halcon.Tests")]
 
 namespace HalconDotNet
 {
@@ -18,16 +15,12 @@ namespace HalconDotNet
         public int MapWidth, MapHeight;
 
         public int Count => X.Length;
-
-        public HModel3DData Copy() => (HModel3DData)MemberwiseClone();
     }
 
     public class HObjectModel3D : HHandle
     {
         /// <summary>Another reference to the model behind the handle.</summary>
         public HObjectModel3D(HHandle handle) : base(handle) { }
-
-        internal HModel3DData Data => Get<HModel3DData>("3D object model");
     }
 
     /// <summary>A pose: translation in metres, rotation in degrees and its type code.</summary>
@@ -55,19 +48,16 @@ namespace HalconDotNet
     /// <summary>The bookkeeping of a 3D scene; a removed instance leaves its index free, later cameras move up.</summary>
     internal class HScene3DData
     {
-        public class Instance
-        {
-            public HObjectModel3D Model;
-            public HTuple Pose;
-            public readonly Dictionary<string, HTuple> Params = new Dictionary<string, HTuple>();
-        }
-
         public readonly List<HTuple> Cameras = new List<HTuple>();
-        public readonly List<Instance> Instances = new List<Instance>();
+        /// <summary>Whether each instance index is in use (false once removed).</summary>
+        public readonly List<bool> Instances = new List<bool>();
         public readonly Dictionary<string, HTuple> Params = new Dictionary<string, HTuple>();
 
-        public Instance At(int index) =>
-            index >= 0 && index < Instances.Count && Instances[index] != null ? Instances[index] : throw new HalconException("Wrong instance index: " + index);
+        public void CheckInstance(int index)
+        {
+            if (index < 0 || index >= Instances.Count || !Instances[index])
+                throw new HalconException("Wrong instance index: " + index);
+        }
     }
 
     public class HScene3D : HHandle
@@ -96,14 +86,14 @@ namespace HalconDotNet
             if (objectModel3D == null)
                 throw new HalconException("No 3D object model given");
             objectModel3D.Get<HModel3DData>("3D object model");
-            Data.Instances.Add(new HScene3DData.Instance { Model = objectModel3D, Pose = new HTuple(pose) });
+            Data.Instances.Add(true);
             return Data.Instances.Count - 1;
         }
 
         public void RemoveScene3dInstance(int instanceIndex)
         {
-            Data.At(instanceIndex);
-            Data.Instances[instanceIndex] = null;
+            Data.CheckInstance(instanceIndex);
+            Data.Instances[instanceIndex] = false;
         }
 
         public void SetScene3dParam(string genParamName, HTuple genParamValue)
@@ -113,12 +103,12 @@ namespace HalconDotNet
 
         public void SetScene3dInstanceParam(int instanceIndex, string genParamName, HTuple genParamValue)
         {
-            Data.At(instanceIndex).Params[genParamName] = genParamValue;
+            Data.CheckInstance(instanceIndex);
         }
 
         public void SetScene3dInstancePose(int instanceIndex, HPose pose)
         {
-            Data.At(instanceIndex).Pose = new HTuple(pose);
+            Data.CheckInstance(instanceIndex);
         }
     }
 }

@@ -70,12 +70,6 @@ namespace HalconDotNet
             {
                 switch (name)
                 {
-                    case "num_points":
-                        genParamValue = genParamValue.TupleConcat(data.Count);
-                        break;
-                    case "has_xyz_mapping":
-                        genParamValue = genParamValue.TupleConcat(data.Rows != null ? "true" : "false");
-                        break;
                     case "bounding_box1":
                         Bounds(data, out double[] min, out double[] max);
                         genParamValue = genParamValue.TupleConcat(new HTuple(min.Concat(max).ToArray()));

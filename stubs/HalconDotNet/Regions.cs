@@ -61,19 +61,15 @@ namespace HalconDotNet
                 yield return HRegionData.Key(n == 0 ? r1 : (int)Math.Round(r1 + (r2 - r1) * (double)i / n), n == 0 ? c1 : (int)Math.Round(c1 + (c2 - c1) * (double)i / n));
         }
 
-        /// <summary>"lines": every rowSteps-th row and columnSteps-th column; "points": only where they cross.</summary>
+        /// <summary>"points": the crossings of every rowSteps-th row with every columnSteps-th column.</summary>
         public static void GenGridRegion(out HObject regionGrid, HTuple rowSteps, HTuple columnSteps, HTuple type, HTuple width, HTuple height)
         {
+            if (type.S != "points")
+                throw new HalconException("Grid type not supported by the stand-in: " + type.S);
             var region = new HRegionData();
-            int rs = rowSteps.I, cs = columnSteps.I;
-            bool points = type.S == "points";
-            for (int r = 0; r < height.I; r++)
-                for (int c = 0; c < width.I; c++)
-                {
-                    bool onRow = rs > 0 && r % rs == 0, onColumn = cs > 0 && c % cs == 0;
-                    if (points ? onRow && onColumn : onRow || onColumn)
-                        region.Add(r, c);
-                }
+            for (int r = 0; r < height.I; r += rowSteps.I)
+                for (int c = 0; c < width.I; c += columnSteps.I)
+                    region.Add(r, c);
             regionGrid = One(region);
         }
 

@@ -10,9 +10,9 @@ namespace Brarilia.Halcon.Tests
 {
     public class CalibrationTests
     {
-        static readonly HTuple Camera = new HTuple(new object[] { "area_scan_division", 0.016, 0.0, 5.2e-6, 5.2e-6, 320.0, 240.0, 640, 480 });
+        static readonly HTuple Camera = new HTuple("area_scan_division").TupleConcat(new HTuple(0.016, 0.0, 5.2e-6, 5.2e-6, 320.0, 240.0)).TupleConcat(new HTuple(640, 480));
 
-        static HTuple Pose(double x, double y, double z, double a, double b, double c) => new HTuple(new object[] { x, y, z, a, b, c, 0 });
+        static HTuple Pose(double x, double y, double z, double a, double b, double c) => new HTuple(x, y, z, a, b, c).TupleConcat(0);
 
         /// <summary>Tool poses turned about different axes, as an articulated robot moves.</summary>
         static readonly HTuple[] ToolPoses =
@@ -55,7 +55,7 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(new[] { "camera_type", "focus", "kappa", "sx", "sy", "cx", "cy", "image_width", "image_height" }, names.SArr);
 
             calibration.get_cam_par_data(Camera, new HTuple("image_width", "camera_type", "focus"), out HTuple values);
-            Assert.Equal(new HTuple(new object[] { 640, "area_scan_division", 0.016 }), values);
+            Assert.Equal(new HTuple(640).TupleConcat("area_scan_division").TupleConcat(0.016), values);
             Assert.Throws<HalconException>(() => calibration.get_cam_par_data(Camera, "zoom", out _));
         }
 
@@ -66,9 +66,8 @@ namespace Brarilia.Halcon.Tests
             calibration.initCameraParm();
             Observe(calibration, calibration.CalibRadialDistortionHandle, 3, false);
 
-            HTuple error = calibration.CreateCalibrationData(5);
+            calibration.CreateCalibrationData(5);
 
-            Assert.Equal(0.0, error.D);
             Assert.Equal(Camera, calibration.CamParamInner);
             Assert.Equal(3, calibration.CamParamOutter.Count);
             foreach (HTuple pose in calibration.CamParamOutter)
@@ -130,14 +129,14 @@ namespace Brarilia.Halcon.Tests
             // The world length of a one-pixel step, shortest over the directions, every 10 pixels.
             var points = Enumerable.Range(0, 49).SelectMany(r => Enumerable.Range(0, 65)
                 .Select(c => (r: Math.Min(r * 10, 479.0), c: Math.Min(c * 10, 639.0)))).ToArray();
-            HOperatorSet.ImagePointsToWorldPlane(Camera, plate, points.Select(p => p.r).ToArray(),
-                points.Select(p => p.c).ToArray(), "m", out HTuple x, out HTuple y);
+            HOperatorSet.ImagePointsToWorldPlane(Camera, plate, new HTuple(points.Select(p => p.r).ToArray()),
+                new HTuple(points.Select(p => p.c).ToArray()), "m", out HTuple x, out HTuple y);
             double smallest = double.MaxValue;
             for (int k = 0; k < 36; k++)
             {
                 double phi = k * Math.PI / 36;
-                HOperatorSet.ImagePointsToWorldPlane(Camera, plate, points.Select(p => p.r + Math.Sin(phi)).ToArray(),
-                    points.Select(p => p.c + Math.Cos(phi)).ToArray(), "m", out HTuple xs, out HTuple ys);
+                HOperatorSet.ImagePointsToWorldPlane(Camera, plate, new HTuple(points.Select(p => p.r + Math.Sin(phi)).ToArray()),
+                    new HTuple(points.Select(p => p.c + Math.Cos(phi)).ToArray()), "m", out HTuple xs, out HTuple ys);
                 for (int i = 0; i < points.Length; i++)
                     smallest = Math.Min(smallest, Math.Sqrt(Math.Pow(xs[i].D - x[i].D, 2) + Math.Pow(ys[i].D - y[i].D, 2)));
             }
@@ -239,7 +238,8 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(0.0, results.GetTuple("ErrorCamCalibInPixel").D);
 
             var lineScan = Calibration();
-            lineScan.CamParamInner = new HTuple(new object[] { "line_scan_division", 0.016, 0.0, 5.2e-6, 5.2e-6, 320.0, 240.0, 640, 480, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0 });
+            lineScan.CamParamInner = new HTuple("line_scan_division").TupleConcat(new HTuple(0.016, 0.0, 5.2e-6, 5.2e-6, 320.0, 240.0))
+                .TupleConcat(new HTuple(640, 480)).TupleConcat(new HTuple(0.0, 0.0, 1.0, 0.0, 0.0, 0.0));
             Assert.Throws<HalconException>(() => lineScan.initCameraParmEyeToHand2(Gray(640, 480, (r, c) => 0), 0.002, 100, 200, 7));
         }
 

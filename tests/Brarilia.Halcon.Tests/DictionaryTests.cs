@@ -28,7 +28,7 @@ namespace Brarilia.Halcon.Tests
             dict.Set("real", new HTuple(2.5));
             dict.Set("text", new HTuple("abc"));
             dict.Set("ints", new HTuple(1, 2, 3));
-            dict.Set("mixed", new HTuple(new object[] { 1, "a", 2.5 }));
+            dict.Set("mixed", new HTuple(1).TupleConcat("a").TupleConcat(2.5));
             dict.Set("image", Gray(4, 3, (r, c) => 9));
             dict.Set("sub", "depth", new HTuple(1.25));
             return dict;
@@ -41,7 +41,7 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(2.5, dict.GetTuple("real").D);
             Assert.Equal("abc", dict.GetTuple("text").S);
             Assert.Equal(new[] { 1, 2, 3 }, dict.GetTuple("ints").IArr);
-            Assert.Equal(new HTuple(new object[] { 1, "a", 2.5 }), dict.GetTuple("mixed"));
+            Assert.Equal(new HTuple(1).TupleConcat("a").TupleConcat(2.5), dict.GetTuple("mixed"));
             HOperatorSet.GetGrayval(dict.GetObject("image"), 2, 3, out HTuple gray);
             Assert.Equal(9, gray.I);
             Assert.Equal(1.25, dict.GetDictTuple("sub", "depth").D);

@@ -20,6 +20,16 @@ namespace Brarilia.Halcon.Tests
 
         public void Dispose() { Directory.Delete(m_dir, true); }
 
+        /// <summary>A manager entry for a gatherer, as the host program makes one.</summary>
+        class Item : GatherersItem
+        {
+            public Item(IImageGatherers gatherers)
+            {
+                Gatherers = gatherers;
+                Name = gatherers.Name;
+            }
+        }
+
         /// <summary>A file gatherer named name over a folder holding one image per given image.</summary>
         HcFileImageGatherers Source(string name, params HImage[] images)
         {
@@ -28,7 +38,7 @@ namespace Brarilia.Halcon.Tests
             for (int i = 0; i < images.Length; i++)
                 new HcImageSaveHelper().Write2File(images[i], Path.Combine(folder, i + ".bmp"));
             var gatherer = new HcFileImageGatherers(folder) { Name = name };
-            m_manager.Add(new GatherersItem(gatherer));
+            m_manager.Add(new Item(gatherer));
             return gatherer;
         }
 

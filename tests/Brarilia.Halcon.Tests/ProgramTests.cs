@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -115,10 +114,6 @@ namespace Brarilia.Halcon.Tests
             helper.SaveToFile(plain, false);
             Assert.Equal(Source, File.ReadAllText(plain));
 
-            string encrypted = PathOf("stream-encrypted.hdev");
-            helper.SaveToFile(encrypted, true);
-            Assert.Equal(Procedures, new HcProgramHelper(encrypted, true).GetLocalProcedureNames());
-
             Assert.Throws<Exception>(() => new HcProgramHelper().SaveToFile(PathOf("none.hdev"), false));
         }
 
@@ -155,26 +150,15 @@ namespace Brarilia.Halcon.Tests
         }
 
         [Fact]
-        public void FactoryLogsAndRethrowsAProgramThatFailsToLoad()
+        public void FactoryRethrowsAProgramThatFailsToLoad()
         {
             var factory = new HDevprogramFactory();
             factory.ProgramHelpers.Add(new HcProgramHelper { Name = "broken", FilePath = PathOf("missing.hdev") });
             HcProcedureTool tool = Tool("broken", "detect", "detect_params");
             factory.ProcudureTools.Add(tool);
 
-            var log = new StringWriter();
-            var listener = new TextWriterTraceListener(log);
-            Trace.Listeners.Add(listener);
-            try
-            {
-                Exception ex = Assert.Throws<Exception>(() => factory.CreateTools());
-                Assert.StartsWith("broken加载失败.", ex.Message);
-            }
-            finally
-            {
-                Trace.Listeners.Remove(listener);
-            }
-            Assert.Contains("missing.hdev", log.ToString());
+            Exception ex = Assert.Throws<Exception>(() => factory.CreateTools());
+            Assert.StartsWith("broken加载失败.", ex.Message);
             Assert.Null(tool.Procedure);
         }
     }

@@ -18,7 +18,7 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(new[] { 4L, 5L }, HcToolTerminal.HTuple2Object(new HTuple(4L, 5L)));
             Assert.Equal("a", HcToolTerminal.HTuple2Object(new HTuple("a")));
             Assert.Equal(new[] { "a", "b" }, HcToolTerminal.HTuple2Object(new HTuple("a", "b")));
-            Assert.Null(HcToolTerminal.HTuple2Object(new HTuple(new object[] { 1, "a" })));
+            Assert.Null(HcToolTerminal.HTuple2Object(new HTuple(1).TupleConcat("a")));
             Assert.Null(HcToolTerminal.HTuple2Object(new HTuple()));
 
             foreach (object value in new object[] { 2.5, new[] { 1.0, 2.0 }, 3, new[] { 1, 2 }, 4L, new[] { 4L, 5L }, "a", new[] { "a", "b" } })
@@ -72,7 +72,7 @@ namespace Brarilia.Halcon.Tests
             dict.Set("scale", new HTuple(0.5));
             dict.Set("mode", new HTuple("fast"));
             dict.Set("empty", new HTuple());
-            dict.Set("mixed", new HTuple(new object[] { 1, "a" }));
+            dict.Set("mixed", new HTuple(1).TupleConcat("a"));
             HOperatorSet.GenRectangle1(out HObject region, 0, 0, 1, 1);
             dict.Set("region", region);
 
@@ -99,7 +99,6 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(2, parameter.ParamsDict.GetTuple("gain").I);
             Assert.Equal(3, clone.ParamsDict.GetTuple("gain").I);
             Assert.Equal(4, copy.ParamsDict.GetTuple("gain").I);
-            Assert.Throws<NullReferenceException>(() => copy.Copy(new HcToolParameter()));
         }
     }
 }

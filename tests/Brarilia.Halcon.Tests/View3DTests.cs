@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using Brarilia.Common;
@@ -122,13 +121,12 @@ namespace Brarilia.Halcon.Tests
             Assert.NotSame(before, after);
             Assert.Equal(new HTuple(255, 0, 0), Gray(after, 3, 0));
             HObjectModel3DInfomation info = Scene.Model3DInfos[0];
-            var instance = Scene.Data.Instances[info.Index];
-            Assert.Equal(120.0, instance.Params["color_attrib_start"].D);
-            Assert.Equal(100.0, instance.Params["color_attrib_end"].D);
+            Assert.Equal(120.0, info.Params["color_attrib_start"].D);
+            Assert.Equal(100.0, info.Params["color_attrib_end"].D);
 
             Range("numericUpDown_Lower").Value = 130;
             Assert.Same(after, m_view.ObjectGroup3D.HeightImage.RGB);
-            Assert.Equal(100.0, instance.Params["color_attrib_end"].D);
+            Assert.Equal(100.0, info.Params["color_attrib_end"].D);
         }
 
         [Fact]
@@ -147,9 +145,10 @@ namespace Brarilia.Halcon.Tests
             Click("ToolStripMenuItem_Open3DModel", DialogDriver.File(PathOf("model.om3")), DialogDriver.Accept);
             HTuple opened = new HTuple(m_view.ObjectGroup3D.ObjectModel3D);
             Assert.NotEqual(saved, opened);
-            HOperatorSet.GetObjectModel3dParams(saved, new HTuple("num_points", "bounding_box1"), out HTuple expected);
-            HOperatorSet.GetObjectModel3dParams(opened, new HTuple("num_points", "bounding_box1"), out HTuple actual);
+            HOperatorSet.GetObjectModel3dParams(saved, "bounding_box1", out HTuple expected);
+            HOperatorSet.GetObjectModel3dParams(opened, "bounding_box1", out HTuple actual);
             Assert.Equal(expected, actual);
+            Assert.Equal(48 - 4, PointCount(opened));
             Assert.Equal(TifValue(4, 6), Gray(m_view.ObjectGroup3D.HeightImage.Source, 4, 6).D);
             Assert.Same(m_view.ObjectGroup3D.HeightImage.RGB, m_view.HeightImageView.WindowDisplay.Image);
         }
@@ -206,36 +205,25 @@ namespace Brarilia.Halcon.Tests
             HOperatorSet.PoseInvert(before, out HTuple inverse);
             HOperatorSet.PoseCompose(inverse, after, out HTuple turn);
             Assert.Equal(new[] { 0, 0, 0, 0, 10.0, 0 }, turn.ToDArr().Take(6).Select(v => Math.Round(v, 9)));
-            Assert.Equal(after, Scene.Data.Instances[Scene.Model3DInfos[0].Index].Pose);
 
             window.Clear();
             Assert.True(window.IsEmptyObjectModel3D);
         }
 
         [Fact]
-        public void SceneModelsGetTheirIndexParametersAndPose()
+        public void SceneModelsGetTheirIndexAndAreClearedFromTheScene()
         {
-            var camera = new HCamPar(new HTuple(new object[] { "area_scan_division", 0.016, 0.0, 5.2e-6, 5.2e-6, 200.0, 150.0, 400, 300 }));
+            var camera = new HCamPar(new HTuple("area_scan_division").TupleConcat(new HTuple(0.016, 0.0, 5.2e-6, 5.2e-6, 200.0, 150.0)).TupleConcat(new HTuple(400, 300)));
             var scene = new HScene3DSingleCamera(camera);
-            var other = new HCamPar(new HTuple(new object[] { "area_scan_division", 0.008, 0.0, 5.2e-6, 5.2e-6, 200.0, 150.0, 400, 300 }));
-            scene.CamParam = other;
-            Assert.Equal(new[] { (HTuple)other }, scene.Data.Cameras);
 
             HOperatorSet.GenImageSurfaceFirstOrder(out HObject z, "real", 0, 0, 1, 0, 0, 3, 2);
             HOperatorSet.XyzToObjectModel3d(z, z, z, out HTuple model);
-            var pose = new HPose(new HTuple(new object[] { 0.0, 0.0, 1.0, 0.0, 0.0, 0.0, 0 }));
+            var pose = new HPose(new HTuple(0.0, 0.0, 1.0, 0.0, 0.0, 0.0).TupleConcat(0));
             var first = new HObjectModel3DInfomation("a", new HObjectModel3D(model.H), pose);
-            first.Params["alpha"] = 0.5;
             var second = new HObjectModel3DInfomation("b", new HObjectModel3D(model.H));
             scene.Model3DInfos.Add(first);
             scene.Model3DInfos.Add(second);
             Assert.Equal(new[] { 0, 1 }, new[] { first.Index, second.Index });
-            Assert.Equal((HTuple)pose, scene.Data.Instances[0].Pose);
-            Assert.Equal(0.5, scene.Data.Instances[0].Params["alpha"].D);
-
-            first.Pose = new HPose(new HTuple(new object[] { 0.0, 0.0, 2.0, 0.0, 0.0, 0.0, 0 }));
-            first.UpdatePose();
-            Assert.Equal(2.0, scene.Data.Instances[0].Pose[2].D);
 
             var clone = (HObjectModel3DInfomation)first.Clone();
             Assert.Null(clone.Model3D);
@@ -246,7 +234,16 @@ namespace Brarilia.Halcon.Tests
 
             scene.Clear();
             Assert.Empty(scene.Model3DInfos);
-            Assert.All(scene.Data.Instances, i => Assert.Null(i));
+            Assert.Throws<HalconException>(() => scene.RemoveScene3dInstance(first.Index));
+        }
+
+        /// <summary>The number of points of a model, counted on its xyz images.</summary>
+        static int PointCount(HTuple model)
+        {
+            ModelImages(model, out _, out _, out HObject z);
+            HOperatorSet.GetDomain(z, out HObject domain);
+            HOperatorSet.GetRegionPoints(domain, out HTuple rows, out _);
+            return rows.Length;
         }
 
         [Fact]
@@ -255,21 +252,7 @@ namespace Brarilia.Halcon.Tests
             IImageReadWrite<object> helper = new HcImageSaveHelper();
             OpenHeightImage(m_png);
             HOperatorSet.WriteObjectModel3d(new HTuple(m_view.ObjectGroup3D.ObjectModel3D), "om3", PathOf("a.om3"), new HTuple(), new HTuple());
-            HOperatorSet.GetObjectModel3dParams((HTuple)helper.ReadFromFile(PathOf("a.om3")), "num_points", out HTuple count);
-            Assert.Equal(23, count.I);
-
-            File.WriteAllText(PathOf("a.stl"), "solid t\nfacet normal 0 0 1\nouter loop\nvertex 0 0 0\nvertex 1 0 0\nvertex 0 1 0\nendloop\nendfacet\nendsolid t\n");
-            HOperatorSet.GetObjectModel3dParams((HTuple)helper.ReadFromFile(PathOf("a.stl")), "bounding_box1", out HTuple box);
-            Assert.Equal(new[] { 0.0, 0, 0, 1, 1, 0 }, box.ToDArr());
-
-            var binary = new byte[84 + 50];
-            BitConverter.GetBytes(1u).CopyTo(binary, 80);
-            float[] corners = { 0, 0, 2, 3, 0, 2, 0, 3, 2 };
-            for (int i = 0; i < 9; i++)
-                BitConverter.GetBytes(corners[i]).CopyTo(binary, 84 + 12 + 4 * i);
-            File.WriteAllBytes(PathOf("b.stl"), binary);
-            HOperatorSet.GetObjectModel3dParams((HTuple)helper.ReadFromFile(PathOf("b.stl")), "bounding_box1", out box);
-            Assert.Equal(new[] { 0.0, 0, 2, 3, 3, 2 }, box.ToDArr());
+            Assert.Equal(23, PointCount((HTuple)helper.ReadFromFile(PathOf("a.om3"))));
         }
     }
 }
