@@ -5,14 +5,18 @@ using Brarilia.Common.Task;
 
 namespace Brarilia.Common
 {
-    /// <summary>A span of values, such as the start and end time of a piece of work.</summary>
+    /// <summary>
+    /// 数值范围，例如一项工作的开始时间和结束时间
+    /// </summary>
     public class Range<T>
     {
         public T Lower { get; set; }
         public T Upper { get; set; }
     }
 
-    /// <summary>The outcome of a piece of work; TimeRange.Lower is the time the arguments were made.</summary>
+    /// <summary>
+    /// 一项工作的结果；TimeRange.Lower为创建参数的时间
+    /// </summary>
     public class WorkCompletedEventArgs<T> : EventArgs
     {
         public T Data { get; set; }
@@ -26,10 +30,14 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>Turns pixel positions into physical lengths.</summary>
+    /// <summary>
+    /// 像素位置到物理长度的转换
+    /// </summary>
     public class PixelAccuracyConverter
     {
-        /// <summary>Physical length of one pixel along x.</summary>
+        /// <summary>
+        /// x方向一个像素的物理长度
+        /// </summary>
         public double XAccuracy { get; set; } = 1;
 
         public double XPixel2Physics(double pixel)
@@ -39,8 +47,7 @@ namespace Brarilia.Common
     }
 
     /// <summary>
-    /// A gatherer over the image files of BaseDirectory: each ExecuteGrab reads the next file in
-    /// name order (starting again after the last) and raises GrabImageCompleted.
+    /// BaseDirectory中图像文件的采集器：每次ExecuteGrab按文件名顺序读取下一个文件（最后一个之后从头开始），并触发GrabImageCompleted
     /// </summary>
     public class FileImageGatherers : NameObject, IImageGatherers
     {
@@ -84,7 +91,9 @@ namespace Brarilia.Common
 
 namespace Brarilia.Common.Task
 {
-    /// <summary>A source of images: a camera, a folder, or a join of other sources.</summary>
+    /// <summary>
+    /// 图像源：相机、文件夹或其他图像源的拼接
+    /// </summary>
     public interface IImageGatherers : INameObject
     {
         event EventHandler<WorkCompletedEventArgs<object>> GrabImageCompleted;
@@ -97,7 +106,9 @@ namespace Brarilia.Common.Task
         虚拟
     }
 
-    /// <summary>A frame of a gatherer after conversion, with the time the conversion took.</summary>
+    /// <summary>
+    /// 采集器转换后的一帧图像，以及转换所用的时间
+    /// </summary>
     public class ImageGatherersDataInfo
     {
         public object Data { get; set; }
@@ -113,12 +124,16 @@ namespace Brarilia.Common.Task
         }
     }
 
-    /// <summary>A gatherer registered under its name.</summary>
+    /// <summary>
+    /// 按名称注册的采集器
+    /// </summary>
     public class GatherersItem : NameObject
     {
         public IImageGatherers Gatherers { get; protected set; }
     }
 
-    /// <summary>The gatherers of a program, looked up by name.</summary>
+    /// <summary>
+    /// 程序的采集器集合，按名称查找
+    /// </summary>
     public class GatherersManager : NCollection<GatherersItem> { }
 }

@@ -3,7 +3,9 @@ using System.Drawing;
 
 namespace Brarilia.Common
 {
-    /// <summary>A point: X is the column, Y the row.</summary>
+    /// <summary>
+    /// 点：X为列，Y为行
+    /// </summary>
     public class Point2d
     {
         public double X { get; set; }
@@ -18,7 +20,9 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>A segment from (x1, y1) to (x2, y2).</summary>
+    /// <summary>
+    /// 从(x1, y1)到(x2, y2)的线段
+    /// </summary>
     public class Line2d
     {
         public Point2d Start { get; set; }
@@ -32,7 +36,9 @@ namespace Brarilia.Common
 
         public Point2d Mid => new Point2d((Start.X + End.X) / 2, (Start.Y + End.Y) / 2);
 
-        /// <summary>The direction from Start to End, atan2(dy, dx).</summary>
+        /// <summary>
+        /// 从Start到End的方向，即atan2(dy, dx)
+        /// </summary>
         public double Rad => Math.Atan2(End.Y - Start.Y, End.X - Start.X);
 
         public double Length => Math.Sqrt((End.X - Start.X) * (End.X - Start.X) + (End.Y - Start.Y) * (End.Y - Start.Y));
@@ -45,7 +51,9 @@ namespace Brarilia.Common
         public double Radius { get; set; }
     }
 
-    /// <summary>An axis-parallel rectangle; X and Y are its top-left corner.</summary>
+    /// <summary>
+    /// 与坐标轴平行的矩形；X和Y为左上角
+    /// </summary>
     public class Rectangle2d
     {
         public double X { get; set; }
@@ -54,7 +62,9 @@ namespace Brarilia.Common
         public double Height { get; set; }
     }
 
-    /// <summary>A rectangle turned by Radian about its centre (X, Y).</summary>
+    /// <summary>
+    /// 绕中心(X, Y)旋转Radian的矩形
+    /// </summary>
     public class RotatedRectangle2d
     {
         public double X { get; set; }
@@ -73,7 +83,9 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>A position with an angle.</summary>
+    /// <summary>
+    /// 带角度的位置
+    /// </summary>
     public class Pose2d
     {
         public double X { get; set; }
@@ -90,7 +102,9 @@ namespace Brarilia.Common
 
     public static class Geomtry2d
     {
-        /// <summary>The crossing of the two infinite lines, with the angle between them; null when they are parallel.</summary>
+        /// <summary>
+        /// 两条无限长直线的交点及其夹角；两线平行时返回null
+        /// </summary>
         public static Pose2d Intersection(Line2d line1, Line2d line2)
         {
             double dx1 = line1.End.X - line1.Start.X, dy1 = line1.End.Y - line1.Start.Y;
@@ -103,7 +117,9 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>How a display places a new image in its window.</summary>
+    /// <summary>
+    /// 显示控件在窗口中放置新图像的方式
+    /// </summary>
     public enum AutoDisplayMode
     {
         None,
@@ -112,7 +128,9 @@ namespace Brarilia.Common
         Full
     }
 
-    /// <summary>The mouse's image position over a display, the image size and the pixel's channel values.</summary>
+    /// <summary>
+    /// 鼠标在显示控件上的图像位置、图像尺寸和该像素各通道的值
+    /// </summary>
     public class DisplayMouseLocationChangedEventArgs : EventArgs
     {
         public Point Pos { get; protected set; }

@@ -4,7 +4,9 @@ using System.Runtime.InteropServices;
 
 namespace Brarilia.Common
 {
-    /// <summary>Converts an image of one kind into another.</summary>
+    /// <summary>
+    /// 将一种图像转换为另一种
+    /// </summary>
     public interface IImageTransform { }
 
     public interface IImageTransform<TSrc, TDst>
@@ -20,7 +22,9 @@ namespace Brarilia.Common
         void Write2File(T src, string filepath);
     }
 
-    /// <summary>File formats, named as the image library takes them.</summary>
+    /// <summary>
+    /// 文件格式，名称与图像库所用的一致
+    /// </summary>
     public enum ImageFormat
     {
         bmp,
@@ -29,7 +33,9 @@ namespace Brarilia.Common
         tiff
     }
 
-    /// <summary>Reads, writes and edits images of one type; the format and the zoom rate apply when writing.</summary>
+    /// <summary>
+    /// 读取、写入和编辑一种类型的图像；写入时使用格式和缩放比例
+    /// </summary>
     public abstract class ImageSaveHelper<T> : IImageReadWrite<T>
     {
         public ImageFormat Format { get; set; } = ImageFormat.bmp;
@@ -42,7 +48,9 @@ namespace Brarilia.Common
         public abstract void Write2File(T src, string filepath);
         public abstract T Zoom(T src, double scale);
 
-        /// <summary>The part of rect that lies inside an image of the given size.</summary>
+        /// <summary>
+        /// rect位于给定尺寸图像内的部分
+        /// </summary>
         public static Rectangle AdjustRectByImageSize(Size imageSize, Rectangle rect)
         {
             return Rectangle.Intersect(new Rectangle(Point.Empty, imageSize), rect);
@@ -55,7 +63,9 @@ namespace Brarilia.Common
         BGR8
     }
 
-    /// <summary>A frame as a camera delivers it: pixels in managed memory or behind a pointer.</summary>
+    /// <summary>
+    /// 相机输出的一帧：像素位于托管内存中或由指针给出
+    /// </summary>
     public interface ICameraImageData<T> : IDisposable
     {
         int Width { get; }
@@ -84,7 +94,9 @@ namespace Brarilia.Common
             PixelData = pixelData;
         }
 
-        /// <summary>The address of PixelData, pinned until the frame is disposed.</summary>
+        /// <summary>
+        /// PixelData的地址，在帧释放前保持固定
+        /// </summary>
         public IntPtr GetPtrFromPixelData()
         {
             if (!m_pin.IsAllocated)
@@ -100,22 +112,24 @@ namespace Brarilia.Common
     }
 
     /// <summary>
-    /// Joins the frames of a line-scan camera. Consecutive frames overlap by concatRowCount rows:
-    /// the last rows of one frame come again at the start of the next joined picture.
+    /// 线扫相机的帧拼接。相邻帧重叠concatRowCount行：上一帧的最后几行重新出现在下一张拼接图像的开头
     /// </summary>
     public class LineScanImageConcat
     {
         private byte[] m_lastData;
 
-        /// <summary>Joins each frame with the overlap rows of the last one.</summary>
+        /// <summary>
+        /// 是否将每一帧与上一帧的重叠行拼接
+        /// </summary>
         public bool IsMergeLast { get; set; }
 
-        /// <summary>Rows that two consecutive frames share.</summary>
+        /// <summary>
+        /// 相邻两帧共有的行数
+        /// </summary>
         public int ConcatRowCount { get; set; }
 
         /// <summary>
-        /// Puts the last ConcatRowCount rows of the previous frame (zeros before the first frame) in
-        /// front of src: height + ConcatRowCount rows. src is kept as the next previous frame.
+        /// 在src前面加上上一帧的最后ConcatRowCount行（第一帧之前为0）：共height + ConcatRowCount行。src保留为下一次的上一帧
         /// </summary>
         public void ConcatLastData(ICameraImageData<byte> src, out CameraImageDataByte imageData)
         {
@@ -138,8 +152,7 @@ namespace Brarilia.Common
         }
 
         /// <summary>
-        /// The last concatRowCount rows of the last frame, then the whole current frame:
-        /// height + concatRowCount rows. A zero pointer for the last frame gives zero rows.
+        /// 上一帧的最后concatRowCount行，接着整个当前帧：共height + concatRowCount行。上一帧指针为零时，这些行全为0
         /// </summary>
         public static void ConcatGrayIntptr(IntPtr last, IntPtr current, int width, int height, int concatRowCount, out byte[] imgConcated)
         {
@@ -150,8 +163,7 @@ namespace Brarilia.Common
         }
 
         /// <summary>
-        /// Joins n frames one below the other, each without the concatRowCount rows that the next
-        /// one repeats: n * (height - concatRowCount) rows. A zero pointer gives zero rows.
+        /// 将n帧上下拼接，每帧去掉下一帧重复的concatRowCount行：共n * (height - concatRowCount)行。指针为零的帧，其行全为0
         /// </summary>
         public static void ConcatGrayContinuesIntptr(IntPtr[] frames, int width, int height, int concatRowCount, out byte[] imgConcated)
         {

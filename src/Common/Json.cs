@@ -8,7 +8,9 @@ namespace Brarilia.Common
 {
     public static class JsonHelper
     {
-        /// <summary>Fills an existing object (or dictionary) from JSON text.</summary>
+        /// <summary>
+        /// 用JSON文本填充已有对象（或字典）
+        /// </summary>
         public static void PopulateObject(string json, ref object target)
         {
             JsonConvert.PopulateObject(json, target);
@@ -26,8 +28,7 @@ namespace Brarilia.Common
     }
 
     /// <summary>
-    /// A value written to JSON together with the name of its type, so that reading it back gives
-    /// the same CLR type (a double stays a double, an int[] an int[]).
+    /// 写入JSON的值及其类型名称，读回时得到相同的CLR类型（double仍为double，int[]仍为int[]）
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
     public class JsonSerializationValue
@@ -59,7 +60,9 @@ namespace Brarilia.Common
             }
         }
 
-        /// <summary>The value as JSON; read back through JToken2Object once the type name is known.</summary>
+        /// <summary>
+        /// 值的JSON；得知类型名称后通过JToken2Object读回
+        /// </summary>
         [JsonProperty("Value", Order = 2)]
         private JToken ValueToken
         {
@@ -67,7 +70,9 @@ namespace Brarilia.Common
             set { m_objValue = value == null || value.Type == JTokenType.Null ? null : JToken2Object(value); }
         }
 
-        /// <summary>Turns the JSON of the value back into an object of the recorded type.</summary>
+        /// <summary>
+        /// 将值的JSON转换回所记录类型的对象
+        /// </summary>
         public virtual object JToken2Object(JToken jtoken)
         {
             Type type = Type.GetType(m_strTypeName)

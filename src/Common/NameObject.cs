@@ -5,10 +5,14 @@ using System.Linq;
 
 namespace Brarilia.Common
 {
-    /// <summary>Raised with the value before and after a change.</summary>
+    /// <summary>
+    /// 值改变时触发，带有改变前后的值
+    /// </summary>
     public delegate void ValueChanged<T>(object sender, T oldValue, T newValue);
 
-    /// <summary>An object known by its name.</summary>
+    /// <summary>
+    /// 有名称的对象
+    /// </summary>
     public interface INameObject
     {
         string Name { get; set; }
@@ -16,7 +20,9 @@ namespace Brarilia.Common
         event ValueChanged<string> NameChanging;
     }
 
-    /// <summary>Base of named objects: raises NameChanging before and NameChanged after a new name is set.</summary>
+    /// <summary>
+    /// 有名称对象的基类：设置新名称之前触发NameChanging，之后触发NameChanged
+    /// </summary>
     public class NameObject : INameObject
     {
         private string m_strName;
@@ -38,10 +44,14 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>A collection of named items that can also be looked up by name.</summary>
+    /// <summary>
+    /// 有名称项目的集合，也可按名称查找
+    /// </summary>
     public class NCollection<T> : Collection<T> where T : INameObject
     {
-        /// <summary>The first item of that name, or null when there is none.</summary>
+        /// <summary>
+        /// 该名称的第一个项目；没有时返回null
+        /// </summary>
         public T this[string name]
         {
             get { return this.FirstOrDefault(item => item != null && item.Name == name); }
@@ -59,7 +69,9 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>An object whose settings are loaded from and saved to a file.</summary>
+    /// <summary>
+    /// 从文件加载设置并保存到文件的对象
+    /// </summary>
     public interface IFileLoadAndSaveBase { }
 
     public interface IFileLoadAndSave : IFileLoadAndSaveBase { }

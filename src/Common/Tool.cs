@@ -2,13 +2,19 @@ using System;
 
 namespace Brarilia.Common
 {
-    /// <summary>A processing step of a detection program.</summary>
+    /// <summary>
+    /// 检测程序中的一个处理步骤
+    /// </summary>
     public abstract class Tool : NameObject { }
 
-    /// <summary>The settings of a tool.</summary>
+    /// <summary>
+    /// 工具的参数
+    /// </summary>
     public interface IToolParameter { }
 
-    /// <summary>A named input or output value of a tool.</summary>
+    /// <summary>
+    /// 工具的有名称的输入或输出值
+    /// </summary>
     public class ToolTerminal : NameObject
     {
         public object Value { get; set; }
@@ -29,8 +35,7 @@ namespace Brarilia.Common
         }
 
         /// <summary>
-        /// A plain number, string or bool value gives a detection value of the same name; any other
-        /// value gives null.
+        /// 数字、字符串或bool值生成同名的检测值；其他值返回null
         /// </summary>
         public virtual DetectionInfomation ToDetectionInfo()
         {
@@ -44,10 +49,14 @@ namespace Brarilia.Common
 
     public class ToolTerminalCollection : NCollection<ToolTerminal> { }
 
-    /// <summary>A result of a detection.</summary>
+    /// <summary>
+    /// 检测结果
+    /// </summary>
     public class DetectionInfomation : NameObject { }
 
-    /// <summary>One named value of a detection.</summary>
+    /// <summary>
+    /// 检测结果中的一个有名称的值
+    /// </summary>
     public class DetectionValueInfomation : DetectionInfomation
     {
         public object Value { get; set; }
@@ -61,7 +70,9 @@ namespace Brarilia.Common
 
     public class DetectionValueInfomationCollection : NCollection<DetectionValueInfomation> { }
 
-    /// <summary>A flaw found by a detection: its measured values and the object that shows it.</summary>
+    /// <summary>
+    /// 检测到的缺陷：测量值以及显示缺陷的对象
+    /// </summary>
     public class FlawInformation : DetectionInfomation
     {
         public DetectionValueInfomationCollection Values { get; set; }

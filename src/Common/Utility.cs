@@ -9,7 +9,9 @@ namespace Brarilia.Common
 {
     public enum LogLevel { Notice, Error, Fatal }
 
-    /// <summary>Writes log entries to the trace listeners.</summary>
+    /// <summary>
+    /// 将日志写入跟踪监听器
+    /// </summary>
     public static class LogManage
     {
         public static void LogException(LogLevel level, string message, Exception ex, string source = null)
@@ -19,7 +21,9 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>Type questions about values.</summary>
+    /// <summary>
+    /// 值的类型判断
+    /// </summary>
     public static class TypeInfo
     {
         public static bool IsFloat(Type type)
@@ -36,7 +40,9 @@ namespace Brarilia.Common
 
     public static class DataConvert
     {
-        /// <summary>The value as an int, or defaultValue when it cannot be converted.</summary>
+        /// <summary>
+        /// 值转换为int；无法转换时返回defaultValue
+        /// </summary>
         public static int ToInt32(object value, int defaultValue)
         {
             try
@@ -50,7 +56,9 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>AES (CBC, PKCS7) with a 16-byte text key; the cipher text is base64, the random IV in front of it.</summary>
+    /// <summary>
+    /// AES（CBC，PKCS7），密钥为16字节的文本；密文为base64，随机IV在密文前面
+    /// </summary>
     public static class Encryption
     {
         public static string AESEncrypt(string plainText, string key)
@@ -86,12 +94,13 @@ namespace Brarilia.Common
         }
     }
 
-    /// <summary>File helpers.</summary>
+    /// <summary>
+    /// 文件辅助方法
+    /// </summary>
     public class FenvozaFile
     {
         /// <summary>
-        /// Creates the directory of a file path when it is missing; deleteExistingFile removes a file
-        /// already at the path. Backslashes separate folders on every system.
+        /// 文件路径的目录不存在时创建；deleteExistingFile为true时删除路径上已有的文件。在所有系统上反斜杠都作为目录分隔符
         /// </summary>
         public static void CheckAndCreateFilepathDirectory(string filepath, bool deleteExistingFile = false)
         {
@@ -110,13 +119,17 @@ namespace Brarilia.Common
                 File.WriteAllText(filepath, text);
         }
 
-        /// <summary>Reads an image from memory, so the file is not kept open.</summary>
+        /// <summary>
+        /// 从内存读取图像，因此文件不会一直保持打开
+        /// </summary>
         public static Image ReadImage(string filepath)
         {
             return Image.FromStream(new MemoryStream(File.ReadAllBytes(filepath)));
         }
     }
 
-    /// <summary>The same file helpers under their other name.</summary>
+    /// <summary>
+    /// 同一组文件辅助方法的另一个名称
+    /// </summary>
     public class LhxFile : FenvozaFile { }
 }
