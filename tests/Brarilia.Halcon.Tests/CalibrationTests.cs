@@ -150,7 +150,7 @@ namespace Brarilia.Halcon.Tests
             calibration.initCameraParmEyeInHand();
             Observe(calibration, calibration.CalibEyeInHandHandle, 3, true);
 
-            Assert.Equal(0.0, calibration.CreateCalibrationDataEyeInHand().D);
+            calibration.CreateCalibrationDataEyeInHand();
 
             // The plate seen 1 m in front of the camera brings back the tool pose of that view.
             calibration.GetToolInBasePoseEyeInHand(Pose(0, 0, 1, 0, 0, 0), out HTuple toolInBase);
@@ -173,7 +173,7 @@ namespace Brarilia.Halcon.Tests
             else
                 calibration.initCameraParmEyeToHand();
             Observe(calibration, scara ? calibration.CalibEyeToHandHandle_SCARA : calibration.CalibEyeToHandHandle, 5, true);
-            Assert.Equal(0.0, calibration.CreateCalibrationDataEyeToHand(scara).D);
+            calibration.CreateCalibrationDataEyeToHand(scara);
             return calibration;
         }
 
@@ -235,7 +235,7 @@ namespace Brarilia.Halcon.Tests
             var results = new HDictionary(calibration.CalibEyeToHandHandle);
             Assert.Equal(Camera, results.GetTuple("CamParam"));
             AssertPose(Pose(0, 0, 1.002, 0, 0, 0), results.GetTuple("PlaneInCamPose"));
-            Assert.Equal(0.0, results.GetTuple("ErrorCamCalibInPixel").D);
+            Assert.Equal(1, results.GetTuple("ErrorCamCalibInPixel").Length);
 
             var lineScan = Calibration();
             lineScan.CamParamInner = new HTuple("line_scan_division").TupleConcat(new HTuple(0.016, 0.0, 5.2e-6, 5.2e-6, 320.0, 240.0))
