@@ -217,7 +217,7 @@ namespace Brarilia.Halcon
             }
             else if (this.CameraCalibType == 2)
             {
-                if (CamParamOutter.Count >= 3)
+                if (ObjInCamPose.Count > 0)
                 {
                     prepare_rectification_map(out EyeHandMap, CamParamInner, ObjInCamPose[0], out MappingScale, out ObjInCamPoseMapping);
                     // The matrix form of the mapping pose is needed by GetGraspintPoint in
@@ -568,9 +568,12 @@ namespace Brarilia.Halcon
                     HOperatorSet.MapImage(src as HObject, EyeHandMap, out DstImage);
 
                     break;
+                default:
+                    // A type without an image map (EyeHand3D) passes the source through.
+                    target = src;
+                    return;
             }
 
-            // For a type that matches no case, DstImage is still null when it is wrapped here.
             hImage = new HImage(DstImage);
             target = hImage;
         }

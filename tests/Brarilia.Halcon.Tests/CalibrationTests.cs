@@ -106,6 +106,11 @@ namespace Brarilia.Halcon.Tests
             calibration.CalibrationImage(image, out object eyeHand);
             Assert.Equal(Size(new HImage(map)), Size((HImage)eyeHand));
 
+            // A 3D hand-eye camera has no image map: its images pass through.
+            calibration.CameraCalibType = (int)CameraCalibration.CameraCalibTypeEnum.EyeHand3D;
+            calibration.CalibrationImage(image, out object unmapped);
+            Assert.Same(image, unmapped);
+
             calibration.ImageCalibrationEnable = false;
             calibration.CalibrationImage(image, out object same);
             Assert.Same(image, same);
@@ -315,6 +320,7 @@ namespace Brarilia.Halcon.Tests
             calibration.NPointHomMat2D = new HTuple(2.0, 0.0, 1.0, 0.0, 2.0, 3.0);
             calibration.CamParamOutter.Add(Pose(0, 0, 1, 0, 0, 0));
             calibration.ToolInBasePose.Add(ToolPoses[1]);
+            calibration.ObjInCamPose.Add(Pose(0, 0, 1, 0, 0, 0));
             calibration.BaseInCamPoseEye2Hand = ToolPoses[2];
             calibration.MappingScale = new HTuple(0.5);
 
@@ -331,6 +337,10 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(calibration.ToolInBasePose, back.ToolInBasePose);
             Assert.Equal(ToolPoses[2], back.BaseInCamPoseEye2Hand);
             Assert.Equal(0, back.MappingScale.Length);
+            // The eye-hand map is rebuilt from the eye-to-hand object pose, with one plate pose.
+            back.init();
+            Assert.Equal(1, back.EyeHandMap.CountObj());
+            Assert.Equal(1, back.MappingScale.Length);
         }
     }
 }
