@@ -48,9 +48,8 @@ namespace Brarilia.Halcon
                 }
                 text += ",";
             }
-            // This drops the trailing comma. If there are no channel values, it removes the "["
-            // instead.
-            text = text.Substring(0, text.Length - 1);
+            // This drops the trailing comma; with no channel values there is none.
+            text = text.TrimEnd(',');
             text += "]";
             label_Text.Text = text;
             Color color = Color.Black;

@@ -111,6 +111,10 @@ namespace Brarilia.Halcon
                 // Passing whether the previous image was null lets a mode outside Original, Fit
                 // and Full still fit the first image shown.
                 ImageResize(lastImageIsNull);
+                // Without an image, or while hidden, ImageResize leaves the window as it is, so it
+                // is redrawn here and shows no old image or overlays.
+                if (value == null || !Visible)
+                    Refresh();
             }
         }
         /// <summary>
@@ -495,6 +499,8 @@ namespace Brarilia.Halcon
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
+            if (IsDrawing || !InteractionEnabled)
+                return;
 
             if (e.Button == MouseButtons.Left)
             {
@@ -747,11 +753,14 @@ namespace Brarilia.Halcon
         /// </summary>
         public virtual void ClearPaint()
         {
-            // ClearPaint removes the overlays but keeps m_lstDisplayImages, so mouse gray values
-            // can still come from removed image items.
+            // The overlay images go with the overlays, so mouse gray values come from Image again.
             lock (DisplayItems)
             {
                 DisplayItems.Clear();
+            }
+            lock (m_lstDisplayImages)
+            {
+                m_lstDisplayImages.Clear();
             }
 
             Refresh();

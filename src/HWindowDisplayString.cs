@@ -64,9 +64,11 @@ namespace Brarilia.Halcon
         public static string DefaultFontName = "黑体";
         public override void Display(HWindow window)
         {
-            // SetColor is called outside the try block and with no empty check, so an empty or
-            // invalid Color throws to the caller, unlike in the base class.
-            window.SetColor(this.Color);
+            // As in the base class, an empty Color keeps the window's current colour.
+            if (!string.IsNullOrEmpty(this.Color))
+            {
+                window.SetColor(this.Color);
+            }
             try
             {
                 if (!string.IsNullOrEmpty(this.FontString))
@@ -74,7 +76,7 @@ namespace Brarilia.Halcon
                     window.SetFont(this.FontString);
                 }
                 // Location.Y is passed as the row and X as the column, both in image coordinates.
-                window.DispText(this.Value, "image", this.Location.Y, this.Location.X, this.Color, new HTuple("box"), new HTuple("false"));
+                window.DispText(this.Value, "image", this.Location.Y, this.Location.X, this.Color ?? "", new HTuple("box"), new HTuple("false"));
             }
             catch (Exception ex)
             {

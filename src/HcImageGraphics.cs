@@ -88,6 +88,7 @@ namespace Brarilia.Halcon
 
             objClip.Dispose();
             objCircle.Dispose();
+            objPaint.Dispose();
         }
 
         /// <summary>
@@ -104,6 +105,7 @@ namespace Brarilia.Halcon
             HOperatorSet.GenRectangle2(out objPaint, line.Mid.Y, line.Mid.X, Math.PI - line.Rad, line.Length / 2, lineWidth / 2);
             SetColor(this.m_hWindow, color);
             this.m_hWindow.DispObj(objPaint);
+            objPaint.Dispose();
         }
 
         /// <summary>
@@ -129,6 +131,7 @@ namespace Brarilia.Halcon
             SetColor(this.m_hWindow, color);
 
             this.m_hWindow.DispObj(objPaint);
+            objPaint.Dispose();
         }
 
         /// <summary>
@@ -197,11 +200,13 @@ namespace Brarilia.Halcon
         public void PaintCross(Point2d point, double lineWidth, double crossLength,  double rad, System.Drawing.Color color)
         {
             HObject objCross;
-            // Neither lineWidth nor rad is used; the cross always has a fixed angle of 0.78 rad.
-            HOperatorSet.GenCrossContourXld(out objCross, point.Y, point.X, crossLength, 0.78);
+            HOperatorSet.GenCrossContourXld(out objCross, point.Y, point.X, crossLength, rad);
 
             SetColor(this.m_hWindow, color);
+            // Like PaintObj, this sets the window's line width for later Paint calls too.
+            this.m_hWindow.SetLineWidth(lineWidth);
             this.m_hWindow.DispObj(objCross);
+            objCross.Dispose();
         }
 
         HWindow m_hWindow;

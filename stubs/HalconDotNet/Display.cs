@@ -75,10 +75,10 @@ namespace HalconDotNet
 
         public void SetLineWidth(double width) { }
 
-        /// <summary>Text is not drawn; its colour must be one the window knows.</summary>
+        /// <summary>Text is not drawn; its colour must be one the window knows, or '' for the current one.</summary>
         public void DispText(HTuple text, HTuple coordSystem, HTuple row, HTuple column, HTuple color, HTuple genParamName, HTuple genParamValue)
         {
-            if (color.Length > 0)
+            if (color.Length > 0 && color.S != "")
                 ParseColor(color.S);
         }
 

@@ -52,6 +52,15 @@ namespace Brarilia.Halcon.Tests
             display.AutoDisplay = AutoDisplayMode.Original;
             display.Image = Gray(1000, 1000, (r, c) => 0);
             AssertPart(new double[] { 0, 0, 400, 800 }, display.Part());
+
+            // No image, or a new one set while hidden: the window no longer shows the old one.
+            display.Image = Gray(800, 400, (r, c) => 200);
+            display.Image = null;
+            Assert.Equal(0, Gray(display.Dump(), 10, 10).I);
+            display.Image = Gray(800, 400, (r, c) => 200);
+            display.Visible = false;
+            display.Image = Gray(800, 400, (r, c) => 50);
+            Assert.Equal(50, Gray(display.Dump(), 10, 10).I);
         }
 
         [Fact]
@@ -177,7 +186,11 @@ namespace Brarilia.Halcon.Tests
             var display = new Display { AutoDisplay = AutoDisplayMode.Full, Image = Rgb(100, 100, (r, c) => new byte[] { (byte)r, (byte)c, 5 }) };
             HImage image = display.Dump();
             HOperatorSet.GenRectangle1(out HObject region, 10, 20, 19, 39);
+            // Text without a colour of its own is drawn in the window's colour, and the items
+            // after it still are.
+            display.Display(new HWindowDisplayString("plain", new Point2d(5, 5)));
             display.Display(region, "red", "box");
+            display.Refresh();
             HImage shown = display.Dump();
             for (int y = 0; y < 100; y++)
                 for (int x = 0; x < 400; x++)
