@@ -181,8 +181,12 @@ namespace Brarilia.Halcon
             {
                 throw new NullReferenceException("未找到名为" + procedureName + "的函数，请确认函数名称");
             }
-            HDevProcedureCall getFeature = devprocdure.CreateCall();
-            this.RunProcedureCall(getFeature, inputs, out outputs);
+            // The procedure and its call are released once the outputs are read, even on failure.
+            using (devprocdure)
+            using (HDevProcedureCall getFeature = devprocdure.CreateCall())
+            {
+                this.RunProcedureCall(getFeature, inputs, out outputs);
+            }
         }
 
         public void RunProcedureCall(HDevProcedureCall callback, ToolTerminalCollection inputs, out ToolTerminalCollection outputs)
@@ -363,8 +367,9 @@ namespace Brarilia.Halcon
             }
             catch (Exception ex)
             {
-                // Failures are logged and null is returned, so callers must check the result.
+                // Failures are logged and thrown on, so no caller keeps a null program.
                 LogManage.LogException(LogLevel.Fatal, "CreateHDevProgram faild!", ex);
+                throw;
             }
             finally
             {

@@ -84,8 +84,8 @@ namespace Brarilia.Halcon
             HcToolParameter t = obj as HcToolParameter;
             if (t != null)
             {
-                // Throws NullReferenceException if the source has no ParamsDict.
-                m_hdicParams = t.ParamsDict.Clone() as HDictionary;
+                // As with Clone, a source without ParamsDict leaves none.
+                m_hdicParams = t.ParamsDict?.Clone() as HDictionary;
             }
         }
 

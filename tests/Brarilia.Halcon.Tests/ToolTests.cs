@@ -99,6 +99,10 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(2, parameter.ParamsDict.GetTuple("gain").I);
             Assert.Equal(3, clone.ParamsDict.GetTuple("gain").I);
             Assert.Equal(4, copy.ParamsDict.GetTuple("gain").I);
+
+            // Copied from a parameter without a dictionary, as Clone of one gives.
+            copy.Copy(new HcToolParameter());
+            Assert.Null(copy.ParamsDict);
         }
     }
 }
