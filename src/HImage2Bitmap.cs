@@ -17,10 +17,9 @@ namespace Brarilia.Halcon
     {
         public void Transform(HImage src, out Bitmap target)
         {
-            // The conversion goes through a temporary BMP file in the working directory, named by
-            // the time down to milliseconds. Two calls in the same millisecond would use the same
-            // file.
-            string imageFile = @".\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".bmp";
+            // The conversion goes through a temporary BMP file in the working directory, with a
+            // name of its own for each call.
+            string imageFile = @".\" + Guid.NewGuid().ToString("N") + ".bmp";
 
             src.WriteImage("bmp", 0, imageFile);
 

@@ -92,6 +92,9 @@ namespace Brarilia.Halcon
             {
                 HImage zoomedSrc = Zoom(src, ZoomRate);
                 Write2FileOriginal(zoomedSrc, filepath);
+                // At rate 1 Zoom hands back src itself, which stays the caller's.
+                if (zoomedSrc != src)
+                    zoomedSrc.Dispose();
             }
             else
             {
@@ -100,12 +103,18 @@ namespace Brarilia.Halcon
                 {
                     HObject obj;
                     HOperatorSet.SelectObj(src, out obj, i);
-                    HImage zoomedSrc = Zoom(new HImage(obj), ZoomRate);
+                    HImage image = new HImage(obj);
+                    HImage zoomedSrc = Zoom(image, ZoomRate);
                     // The index is inserted as a subfolder before the extension. For example,
                     // "d:\img\a.bmp" with i = 2 becomes "d:\img\a\2.bmp". The path must contain a
                     // '.', otherwise LastIndexOf returns -1 and Insert throws.
                     string origFilepath = filepath.Insert(filepath.LastIndexOf('.'), "\\" + i.ToString());
                     Write2FileOriginal(zoomedSrc, origFilepath);
+                    // The selected object, its image and the zoomed copy (the image itself at rate
+                    // 1) are released once written.
+                    zoomedSrc.Dispose();
+                    image.Dispose();
+                    obj.Dispose();
                 }
             }
         }

@@ -234,6 +234,7 @@ namespace Brarilia.Halcon
             this.GatherersLeft.Clear();
             this.GatherersRight.Clear();
 
+            GrabCount++;
             this.GrabImageCompleted?.Invoke(this, eventArgs);
         }
 
@@ -257,7 +258,7 @@ namespace Brarilia.Halcon
         /// </summary>
         public void ClearGrabCount()
         {
-            // GrabCount is not increased anywhere in this class, so it only changes here.
+            // Each matched pair adds one to GrabCount.
             GrabCount = 0;
         }
 

@@ -72,9 +72,9 @@ namespace Brarilia.Halcon
             Rectangle rectangle = new Rectangle(0, 0, src.Width, src.Height);
             HImage hImage;
             BitmapData bmpData;
-            // Any format other than 24bpp RGB is locked as 8bpp indexed and read as single-channel
-            // bytes.
-            if (src.PixelFormat == PixelFormat.Format24bppRgb)
+            // 8bpp indexed is read as single-channel bytes; any other format is locked as 24bpp
+            // RGB.
+            if (src.PixelFormat != PixelFormat.Format8bppIndexed)
             {
                 bmpData = src.LockBits(rectangle, ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 hImage = new HImage();
@@ -85,7 +85,9 @@ namespace Brarilia.Halcon
             else
             {
                 bmpData = src.LockBits(rectangle, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
-                hImage = new HImage("byte", src.Width, src.Height, bmpData.Scan0);
+                // Rows lie Stride bytes apart; the padding after Width is cropped off.
+                using (HImage rows = new HImage("byte", bmpData.Stride, src.Height, bmpData.Scan0))
+                    hImage = rows.CropPart(0, 0, src.Width, src.Height);
             }
 
             target = hImage;

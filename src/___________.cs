@@ -289,6 +289,7 @@ namespace Brarilia.Halcon
             {
                 GatherersList[index].Clear();
             }
+            GrabCount++;
             // Listeners are called inside the caller's lock; a handler that waits on another
             // source's thread can deadlock.
             GrabImageCompleted?.Invoke(this, result);

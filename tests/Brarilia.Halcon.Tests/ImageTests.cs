@@ -101,10 +101,22 @@ namespace Brarilia.Halcon.Tests
                 new Bitmap2HImage().Transform(bitmap, out HImage image);
                 Assert.Equal(new HTuple(200, 100, 50), Gray(image, 1, 1));
             }
-            using (var bitmap = new Bitmap(4, 2, PixelFormat.Format8bppIndexed))
+            using (var bitmap = new Bitmap(5, 2, PixelFormat.Format32bppArgb))
             {
+                bitmap.SetPixel(4, 1, Color.FromArgb(200, 100, 50));
                 new Bitmap2HImage().Transform(bitmap, out HImage image);
-                Assert.Equal(1, Gray(image, 1, 1).Length);
+                Assert.Equal(new HTuple(200, 100, 50), Gray(image, 1, 4));
+            }
+            // Each row of an 8-bit bitmap 5 pixels wide is padded to 8 bytes.
+            using (var bitmap = new Bitmap(5, 2, PixelFormat.Format8bppIndexed))
+            {
+                BitmapData data = bitmap.LockBits(new Rectangle(0, 0, 5, 2), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+                for (int r = 0; r < 2; r++)
+                    System.Runtime.InteropServices.Marshal.Copy(new byte[] { 0, 1, 2, 3, 4 }, 0, data.Scan0 + r * data.Stride, 5);
+                bitmap.UnlockBits(data);
+                new Bitmap2HImage().Transform(bitmap, out HImage image);
+                Assert.Equal(new[] { 5, 2 }, Size(image));
+                Assert.Equal(new HTuple(4), Gray(image, 1, 4));
             }
         }
 
