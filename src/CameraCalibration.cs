@@ -372,43 +372,43 @@ namespace Brarilia.Halcon
         /// </summary>
         public HTuple CreateCalibrationDataEyeToHand(bool isSCARA)
         {
-            HTuple HandelData = new HTuple();
+            HTuple CalibHandle = new HTuple();
 
             if (isSCARA == true)
             {
-                HandelData = CalibEyeToHandHandle_SCARA;
+                CalibHandle = CalibEyeToHandHandle_SCARA;
             }
             else
             {
-                HandelData = CalibEyeToHandHandle;
+                CalibHandle = CalibEyeToHandHandle;
             }
 
             HTuple CalibrationError;
-            HOperatorSet.CalibrateHandEye(HandelData, out CalibrationError);
+            HOperatorSet.CalibrateHandEye(CalibHandle, out CalibrationError);
 
             // Get the BaseInCamPose
-            HOperatorSet.GetCalibData(HandelData, new HTuple("camera"), 0,
+            HOperatorSet.GetCalibData(CalibHandle, new HTuple("camera"), 0,
                                       new HTuple("base_in_cam_pose"), out BaseInCamPoseEye2Hand);
             //Get the ObjInToolPose
-            HOperatorSet.GetCalibData(HandelData, new HTuple("calib_obj"), 0,
+            HOperatorSet.GetCalibData(CalibHandle, new HTuple("calib_obj"), 0,
                                       new HTuple("obj_in_tool_pose"), out ObjInToolPoseEye2Hand);
 
             // The observation indices give the poses actually recorded. The object-in-camera pose
             // of each one is rebuilt as base-in-camera, then tool-in-base, then object-in-tool, in
             // that order.
             HTuple ObserveCam, ObserveCalibobject;
-            HOperatorSet.QueryCalibDataObservIndices(HandelData, new HTuple("camera"), 0, out ObserveCam, out ObserveCalibobject);
+            HOperatorSet.QueryCalibDataObservIndices(CalibHandle, new HTuple("camera"), 0, out ObserveCam, out ObserveCalibobject);
             // Both lists are cleared and refilled together, so ToolInBasePose[i] and
             // ObjInCamPose[i] always refer to the same observation.
             ToolInBasePose.Clear();
             ObjInCamPose.Clear();
             for (int Index = 0; Index < ObserveCalibobject.Length; Index++)
             {
-                HTuple ToolInBasePoseInner, ObjInCamPoseInner, ObjInCamHomMat3DInner;
-                HOperatorSet.GetCalibData(HandelData, new HTuple("tool"), ObserveCalibobject[Index], new HTuple("tool_in_base_pose"), out ToolInBasePoseInner);
+                HTuple ToolInBasePoseInner, ObjInCamPoseInner, ToolInCamPoseInner;
+                HOperatorSet.GetCalibData(CalibHandle, new HTuple("tool"), ObserveCalibobject[Index], new HTuple("tool_in_base_pose"), out ToolInBasePoseInner);
                 ToolInBasePose.Add(ToolInBasePoseInner);
-                HOperatorSet.PoseCompose(BaseInCamPoseEye2Hand, ToolInBasePoseInner, out ObjInCamHomMat3DInner);
-                HOperatorSet.PoseCompose(ObjInCamHomMat3DInner, ObjInToolPoseEye2Hand, out ObjInCamPoseInner);
+                HOperatorSet.PoseCompose(BaseInCamPoseEye2Hand, ToolInBasePoseInner, out ToolInCamPoseInner);
+                HOperatorSet.PoseCompose(ToolInCamPoseInner, ObjInToolPoseEye2Hand, out ObjInCamPoseInner);
                 ObjInCamPose.Add(ObjInCamPoseInner);
             }
             // The eye-to-hand map uses the first reconstructed object pose. The homogeneous matrix
@@ -499,26 +499,26 @@ namespace Brarilia.Halcon
         public void GetGraspintPoint(HTuple GraspingPointRow, HTuple GraspingPointColumn, HTuple GraspingPointAngle,
                                     out HTuple currentObjInBasePose, out HTuple currentObjInBasePoseMM)
         {
-            HTuple deg;
+            HTuple rad;
             // The input angle is in degrees and is converted to radians. The approach calculation
             // converts it back to degrees for the pose.
-            HOperatorSet.TupleRad(GraspingPointAngle, out deg);
-            HTuple CamInbasePose;
-            HOperatorSet.PoseInvert(this.BaseInCamPoseEye2Hand, out CamInbasePose);
+            HOperatorSet.TupleRad(GraspingPointAngle, out rad);
+            HTuple CamInBasePose;
+            HOperatorSet.PoseInvert(this.BaseInCamPoseEye2Hand, out CamInBasePose);
 
             // Rectified mode expects map pixel coordinates. Unrectified mode expects raw image
             // coordinates on the first plate pose.
             if (ImageCalibrationEnable)
             {
                 //图像显示标定坐标 只转换了位姿中的位置信息
-                calculate_point_to_approach_scara_stationary(GraspingPointRow, GraspingPointColumn, deg, 1, MappingScale, ObjInCamHomMat3DMapping,
-                                                            new HTuple(), new HTuple(), CamInbasePose, out currentObjInBasePose);
+                calculate_point_to_approach_scara_stationary(GraspingPointRow, GraspingPointColumn, rad, 1, MappingScale, ObjInCamHomMat3DMapping,
+                                                            new HTuple(), new HTuple(), CamInBasePose, out currentObjInBasePose);
             }
             else
             {
-                calculate_point_to_approach_scara_stationary(GraspingPointRow, GraspingPointColumn, deg, 0, new HTuple(), 
+                calculate_point_to_approach_scara_stationary(GraspingPointRow, GraspingPointColumn, rad, 0, new HTuple(), 
                                                              new HTuple(), CamParamInner, CamParamOutter[0], 
-                                                             CamInbasePose, out currentObjInBasePose);
+                                                             CamInBasePose, out currentObjInBasePose);
             }
             currentObjInBasePoseMM = new HTuple();
             // The mm copy scales only x, y and z, by 1000. The rotations and pose type values are
@@ -585,26 +585,26 @@ namespace Brarilia.Halcon
                                                out HTuple ToolInBasePose)
         {
 
-            HTuple ObjInCamHomMat3D, X, Y, deg;
+            HTuple ObjInCamHomMat3D, X, Y, rad;
             // The image point is taken onto the first eye-to-hand object plane in metres. It is then
             // rotated about z and translated, and mapped back into the base through the inverted
             // hand-eye poses.
             HOperatorSet.PoseToHomMat3d(ObjInCamPose[0], out ObjInCamHomMat3D);
-            HOperatorSet.TupleRad(Angle, out deg);
+            HOperatorSet.TupleRad(Angle, out rad);
             HOperatorSet.ImagePointsToWorldPlane(CamParamInner, ObjInCamPose[0], Row, Col, "m", out X, out Y);
 
-            HTuple Qt;
-            HOperatorSet.HomMat3dIdentity(out HTuple Qh);
-            HOperatorSet.HomMat3dRotate(Qh, deg, "z", 0, 0, 0, out Qt);
-            HOperatorSet.HomMat3dTranslate(Qt, X, Y, 0, out HTuple Qr);
-            HOperatorSet.HomMat3dCompose(ObjInCamHomMat3D, Qr, out HTuple g);
-            HOperatorSet.HomMat3dToPose(g, out HTuple es);
-            HTuple BaseInCamPose;
-            HOperatorSet.PoseInvert(this.BaseInCamPoseEye2Hand, out BaseInCamPose);
-            HOperatorSet.PoseCompose(BaseInCamPose, es, out HTuple CamInToolPose);
-            HTuple ToolInCamPose;
-            HOperatorSet.PoseInvert(ObjInToolPoseEye2Hand, out ToolInCamPose);
-            HOperatorSet.PoseCompose(CamInToolPose, ToolInCamPose, out ToolInBasePose);
+            HTuple HomMat3DRotate;
+            HOperatorSet.HomMat3dIdentity(out HTuple HomMat3DIdentity);
+            HOperatorSet.HomMat3dRotate(HomMat3DIdentity, rad, "z", 0, 0, 0, out HomMat3DRotate);
+            HOperatorSet.HomMat3dTranslate(HomMat3DRotate, X, Y, 0, out HTuple HomMat3DTranslate);
+            HOperatorSet.HomMat3dCompose(ObjInCamHomMat3D, HomMat3DTranslate, out HTuple GraspInCamHomMat3D);
+            HOperatorSet.HomMat3dToPose(GraspInCamHomMat3D, out HTuple GraspInCamPose);
+            HTuple CamInBasePose;
+            HOperatorSet.PoseInvert(this.BaseInCamPoseEye2Hand, out CamInBasePose);
+            HOperatorSet.PoseCompose(CamInBasePose, GraspInCamPose, out HTuple GraspInBasePose);
+            HTuple ToolInObjPose;
+            HOperatorSet.PoseInvert(ObjInToolPoseEye2Hand, out ToolInObjPose);
+            HOperatorSet.PoseCompose(GraspInBasePose, ToolInObjPose, out ToolInBasePose);
         }
 
 

@@ -172,13 +172,13 @@ namespace Brarilia.Halcon
         }
         private void OnGatherersGrabImageCompleted(object sender, WorkCompletedEventArgs<object> e)
         {
-            var dataInfos = new Brarilia.Halcon.Any2HImage();
+            var converter = new Any2HImage();
             object data;
 
             // The conversion time is measured outside the lock, so slow conversions on one source
             // do not block the other sources.
             var begin = DateTime.Now;
-            ((IImageTransform<object, object>)dataInfos).Transform(e.Data, out data);
+            ((IImageTransform<object, object>)converter).Transform(e.Data, out data);
             var time = (DateTime.Now - begin).TotalMilliseconds;
             var info = new ImageGatherersDataInfo(data, time, 0);
             info.SourceArgs = e;

@@ -251,12 +251,12 @@ namespace Brarilia.Halcon
                     };
                     ObjectGroup3D.ObjectModel3D = objectmodel3d;
 
-                    _export.get_object_model_3d_params_xyz_range(objectmodel3d, out HTuple xMinMax,
-                        out HTuple yMinMax);
+                    _export.get_object_model_3d_params_xyz_range(objectmodel3d, out HTuple minXYZ,
+                        out HTuple maxXYZ);
                     // Element 2 of each range tuple is used as the lower and upper height
                     // respectively; UpdateParams must follow because the setter does not raise
                     // ValueChanged.
-                    SetHeightLowerAndUpper(xMinMax[2].D, yMinMax[2].D);
+                    SetHeightLowerAndUpper(minXYZ[2].D, maxXYZ[2].D);
                     UpdateParams();
                     UpdateDisplay(true);
                 }
@@ -329,16 +329,16 @@ namespace Brarilia.Halcon
                     HImage image = new HImage(dlg.FileName);
                     // Pixels of value 0 are left out of the domain before scaling, so they give no
                     // points in the 3D model; the rest become ZResolution * value + ZOffset.
-                    HImage zGrab = image.ReduceDomain(image.Threshold(1, 65535)).ScaleImage(Resolution.ZResolution,
+                    HImage zImage = image.ReduceDomain(image.Threshold(1, 65535)).ScaleImage(Resolution.ZResolution,
                         Resolution.ZOffset);
 
-                    _export.gen_object_model_3d_from_height_image(zGrab, null, new HTuple(),
+                    _export.gen_object_model_3d_from_height_image(zImage, null, new HTuple(),
                         Resolution.XResolution, Resolution.XOffset, Resolution.YResolution, Resolution.YOffset,
                          1, 0, out HTuple objects);
 
                     ObjectGroup3D.HeightImage = new HeightImageGroup()
                     {
-                        Source = new HImage(zGrab),
+                        Source = new HImage(zImage),
                         Gray = null,
                         RGB = null
                     };
@@ -346,9 +346,9 @@ namespace Brarilia.Halcon
                     // The height image stored here is the scaled one, so saving it writes the
                     // scaled values, not the file's raw grey values.
                     ObjectGroup3D.ObjectModel3D = new HObjectModel3D(objects.H);
-                    _export.get_object_model_3d_params_xyz_range(objects, out HTuple xMinMax,
-                        out HTuple yMinMax);
-                    SetHeightLowerAndUpper(xMinMax[2].D, yMinMax[2].D);
+                    _export.get_object_model_3d_params_xyz_range(objects, out HTuple minXYZ,
+                        out HTuple maxXYZ);
+                    SetHeightLowerAndUpper(minXYZ[2].D, maxXYZ[2].D);
                     UpdateParams();
                     UpdateDisplay(true);
                 }

@@ -59,8 +59,8 @@ namespace Brarilia.Halcon
             foreach (HcProcedureTool tool in ProcudureTools)
             {
                 // A foreach variable cannot be passed by ref, hence the local copy.
-                var temlP = tool;
-                CreateTool(ref temlP);
+                var procedureTool = tool;
+                CreateTool(ref procedureTool);
 
             }
         }

@@ -707,9 +707,9 @@ namespace Brarilia.Halcon
             Pose2d p3 = Geomtry2d.Intersection(line, new Line2d(width, 0, width, height));
             Pose2d p4 = Geomtry2d.Intersection(line, new Line2d(0, height, width, height));
             HOperatorSet.GenRectangle1(out HObject rect, 0, 0, height, width);
-            HOperatorSet.GenContourRegionXld(rect, out HObject contorus, "border");
-            HOperatorSet.IntersectionLineContourXld(contorus, line.Start.Row, line.Start.Column,
-                line.End.Row, line.End.Column, out HTuple row, out HTuple col, out HTuple a);
+            HOperatorSet.GenContourRegionXld(rect, out HObject contours, "border");
+            HOperatorSet.IntersectionLineContourXld(contours, line.Start.Row, line.Start.Column,
+                line.End.Row, line.End.Column, out HTuple row, out HTuple col, out HTuple isOverlapping);
             //用交点画线
             PaintLine(new Line2d(col[0].D, row[0].D, col[1].D, row[1].D), color, size);
         }

@@ -166,16 +166,16 @@ namespace Brarilia.Halcon
         /// 绘制对象
         /// </summary>
         /// <param name="obj"></param>
-        /// <param name="lineWidty"></param>
+        /// <param name="lineWidth"></param>
         /// <param name="color"></param>
         /// <param name="IsMargin"></param>
-        public void PaintObj(HObject obj, double lineWidty, System.Drawing.Color color, bool IsMargin)
+        public void PaintObj(HObject obj, double lineWidth, System.Drawing.Color color, bool IsMargin)
         {
             SetColor(this.m_hWindow, color);
             // This sets the fill mode and line width for the window, and they stay set for later
             // Paint calls.
             this.m_hWindow.SetDraw(IsMargin ? "margin" : "fill");
-            this.m_hWindow.SetLineWidth(lineWidty);
+            this.m_hWindow.SetLineWidth(lineWidth);
             this.m_hWindow.DispObj(obj);
         }
 

@@ -176,29 +176,29 @@ namespace Brarilia.Halcon
         {
             // Returns null only when no program is loaded; an unknown name fails in the
             // HDevProcedure constructor.
-            HDevProcedure devprocdure = CreateHDevProcedure(procedureName);
-            if (devprocdure == null)
+            HDevProcedure devProcedure = CreateHDevProcedure(procedureName);
+            if (devProcedure == null)
             {
                 throw new NullReferenceException("未找到名为" + procedureName + "的函数，请确认函数名称");
             }
             // The procedure and its call are released once the outputs are read, even on failure.
-            using (devprocdure)
-            using (HDevProcedureCall getFeature = devprocdure.CreateCall())
+            using (devProcedure)
+            using (HDevProcedureCall procedureCall = devProcedure.CreateCall())
             {
-                this.RunProcedureCall(getFeature, inputs, out outputs);
+                this.RunProcedureCall(procedureCall, inputs, out outputs);
             }
         }
 
-        public void RunProcedureCall(HDevProcedureCall callback, ToolTerminalCollection inputs, out ToolTerminalCollection outputs)
+        public void RunProcedureCall(HDevProcedureCall procedureCall, ToolTerminalCollection inputs, out ToolTerminalCollection outputs)
         {
             // Every input must already be HTuple or HObject; plain CLR values are rejected.
             foreach (ToolTerminal input in inputs)
             {
                 if (input.Value is HObject)
-                    callback.SetInputIconicParamObject(input.Name, input.Value as HObject);
+                    procedureCall.SetInputIconicParamObject(input.Name, input.Value as HObject);
                 else if (input.Value is HTuple)
                 {
-                    callback.SetInputCtrlParamTuple(input.Name, input.Value as HTuple);
+                    procedureCall.SetInputCtrlParamTuple(input.Name, input.Value as HTuple);
                 }
                 else
                 {
@@ -206,22 +206,22 @@ namespace Brarilia.Halcon
                 }
             }
             // Inputs must be set before Execute; outputs are read afterwards by parameter name.
-            callback.Execute();
+            procedureCall.Execute();
             outputs = new ToolTerminalCollection();
-            HDevProcedure procedure = callback.GetProcedure();
+            HDevProcedure procedure = procedureCall.GetProcedure();
             int outputCount = procedure.GetOutputIconicParamCount();
             for (int i = 0; i < outputCount; i++)
             {
                 // Output parameter indices are 1-based, so index i maps to i + 1.
                 string key = procedure.GetOutputIconicParamName(i + 1);
-                HObject obj = callback.GetOutputIconicParamObject(key);
+                HObject obj = procedureCall.GetOutputIconicParamObject(key);
                 outputs.Add(new HcToolTerminal(key, obj, typeof(HObject)));
             }
             outputCount = procedure.GetOutputCtrlParamCount();
             for (int i = 0; i < outputCount; i++)
             {
                 string key = procedure.GetOutputCtrlParamName(i + 1);
-                HTuple tuple = callback.GetOutputCtrlParamTuple(key);
+                HTuple tuple = procedureCall.GetOutputCtrlParamTuple(key);
                 outputs.Add(new HcToolTerminal(key, tuple, typeof(HTuple)));
             }
         }
@@ -281,11 +281,11 @@ namespace Brarilia.Halcon
         /// 解密HDevelop源代码另存到非加密文件
         /// </summary>
         /// <param name="srcFilePath"></param>
-        /// <param name="targetFilaPath"></param>
-        public static void EncryptedHdevProgramFileSaveasDecrypt(string srcFilePath, string targetFilaPath)
+        /// <param name="targetFilepath"></param>
+        public static void EncryptedHdevProgramFileSaveasDecrypt(string srcFilePath, string targetFilepath)
         {
-            LhxFile.CheckAndCreateFilepathDirectory(targetFilaPath);
-            LhxFile.WriteText(targetFilaPath, DecryptHDevProgramEncryptedContents(srcFilePath), false);
+            LhxFile.CheckAndCreateFilepathDirectory(targetFilepath);
+            LhxFile.WriteText(targetFilepath, DecryptHDevProgramEncryptedContents(srcFilePath), false);
         }
 
         // 将HDevelop原代使用Aes加密后（字节流类型）另存为要的文件路径

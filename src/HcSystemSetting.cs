@@ -112,17 +112,17 @@ namespace Brarilia.Halcon
         /// <summary>
         /// 开启操作符并行计算
         /// </summary>
-        public bool ParallelizeOperators { get { GetSystem("parallelize_operators", out string OPs); return OPs.Equals("true"); } set { SetSystem("parallelize_operators", value); } }
+        public bool ParallelizeOperators { get { GetSystem("parallelize_operators", out string setting); return setting.Equals("true"); } set { SetSystem("parallelize_operators", value); } }
 
         /// <summary>
         /// 线程个数
         /// </summary>
-        public int ThreadNum { get { GetSystem("thread_num", out int OPs); return OPs; } set { SetSystem("thread_num", value); } }
+        public int ThreadNum { get { GetSystem("thread_num", out int setting); return setting; } set { SetSystem("thread_num", value); } }
 
         /// <summary>
         /// 使用线程池
         /// </summary>
-        public bool ThreadPool { get { GetSystem("thread_pool", out bool OPs); return OPs; } set { SetSystem("thread_pool", value); } }
+        public bool ThreadPool { get { GetSystem("thread_pool", out bool setting); return setting; } set { SetSystem("thread_pool", value); } }
 
         /// <summary>
         /// Gpu信息
@@ -150,9 +150,9 @@ namespace Brarilia.Halcon
 
             string[] gpunames = GetGPUNames();
 
-            foreach (var names in gpunames)
+            foreach (var name in gpunames)
             {
-                GpuInfo gpu = new GpuInfo(names);
+                GpuInfo gpu = new GpuInfo(name);
                 allGpus.Add(gpu);
             }
 
@@ -252,9 +252,9 @@ namespace Brarilia.Halcon
         /// <param name="value"></param>
         public static void GetSystem(string keyName, out int value)
         {
-            GetSystem(keyName, out HTuple aty);
-            // aty.I expects a single integer; a tuple of another type throws.
-            value = aty.I;
+            GetSystem(keyName, out HTuple tuple);
+            // tuple.I expects a single integer; a tuple of another type throws.
+            value = tuple.I;
         }
 
         /// <summary>
@@ -264,8 +264,8 @@ namespace Brarilia.Halcon
         /// <param name="value"></param>
         public static void GetSystem(string keyName, out string value)
         {
-            GetSystem(keyName, out HTuple aty);
-            value = aty.S;
+            GetSystem(keyName, out HTuple tuple);
+            value = tuple.S;
         }
 
         /// <summary>
@@ -275,9 +275,9 @@ namespace Brarilia.Halcon
         /// <param name="value"></param>
         public static void GetSystem(string keyName, out bool value)
         {
-            GetSystem(keyName, out HTuple aty);
+            GetSystem(keyName, out HTuple tuple);
             // The setter only writes "true" or "false", so any other string reads as false.
-            value = aty.S.Equals("true");
+            value = tuple.S.Equals("true");
         }
 
         /// <summary>

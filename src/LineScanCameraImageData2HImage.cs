@@ -16,7 +16,7 @@ namespace Brarilia.Halcon
     {
         public LineScanCameraImageData2HImage()
         {
-            m_imgDataConveter = new CameraImageData2HImage();
+            m_imgDataConverter = new CameraImageData2HImage();
         }
 
         public void Transform(ICameraImageData<byte> src, out HImage target)
@@ -27,14 +27,14 @@ namespace Brarilia.Halcon
                 CameraImageDataByte imageData;
                 ConcatLastData(src, out imageData);
 
-                m_imgDataConveter.Transform(imageData, out target);
+                m_imgDataConverter.Transform(imageData, out target);
             }
             else
             {
-                m_imgDataConveter.Transform(src, out target);
+                m_imgDataConverter.Transform(src, out target);
             }
         }
-        private CameraImageData2HImage m_imgDataConveter;
+        private CameraImageData2HImage m_imgDataConverter;
 
         /// <summary>
         /// 图像数据拼接
@@ -65,7 +65,7 @@ namespace Brarilia.Halcon
                 }
                 else
                 {
-                    IntPtr imgPtr = img.GetImagePointer1(out string sss, out width, out height);
+                    IntPtr imgPtr = img.GetImagePointer1(out string type, out width, out height);
                     vIntPtrs.Add(imgPtr);
                 }
             }
@@ -102,10 +102,10 @@ namespace Brarilia.Halcon
             IntPtr imgPtrLast=IntPtr.Zero;
             if (lastImage != null)
             {
-                imgPtrLast = lastImage.GetImagePointer1(out string keyLast, out width, out height);
+                imgPtrLast = lastImage.GetImagePointer1(out string typeLast, out width, out height);
             }
 
-            IntPtr imgPtr = curImage.GetImagePointer1(out string key, out width2, out height2);
+            IntPtr imgPtr = curImage.GetImagePointer1(out string type, out width2, out height2);
 
             // Example: height2 of 1000 with concatRowCount 50 gives 1050 rows, the overlap rows
             // taken from lastImage plus the full current image.
