@@ -255,7 +255,7 @@ namespace Brarilia.Halcon
                     // follows GatherersList order.
                     if (outImage == null)
                     {
-                        outImage = new HImage((HObject)(gatherers.LastData.Data as HImage));
+                        outImage = new HImage(gatherers.LastData.Data as HImage);
                     }
                     else
                     {

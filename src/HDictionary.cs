@@ -460,7 +460,6 @@ namespace Brarilia.Halcon
 
         public static void DictionaryToHDict(Dictionary<string, HDictionaryValue> dict, ref HDictionary hdict)
         {
-            HDictionary t = hdict;
             // Exact type checks are used, so derived types of HTuple or HObject fall through to
             // Object2HTuple.
             foreach (var itemKey in dict.Keys)
@@ -468,27 +467,27 @@ namespace Brarilia.Halcon
                 HDictionaryValue value = dict[itemKey];
                 if (value == null || value.Value == null)
                 {
-                    t.Set(itemKey, new HTuple());
+                    hdict.Set(itemKey, new HTuple());
                 }
                 else if (value.Value.GetType() == typeof(Dictionary<string, HDictionaryValue>))
                 {
                     HDictionary tempHDict = new HDictionary();
                     DictionaryToHDict(value.Value as Dictionary<string, HDictionaryValue>, ref tempHDict);
-                    t.Set(itemKey, tempHDict.DictHandle);
+                    hdict.Set(itemKey, tempHDict.DictHandle);
                 }
                 else if (value.Value.GetType() == typeof(HTuple))
                 {
-                    t.Set(itemKey, value.Value as HTuple);
+                    hdict.Set(itemKey, value.Value as HTuple);
                 }
                 else if (value.Value.GetType() == typeof(HObject))
                 {
-                    t.Set(itemKey, value.Value as HObject);
+                    hdict.Set(itemKey, value.Value as HObject);
                 }
                 else
                 {
                     // Unsupported CLR types make Object2HTuple return null, and that null is what
                     // gets stored.
-                    t.Set(itemKey, HcToolTerminal.Object2HTuple(value.Value));
+                    hdict.Set(itemKey, HcToolTerminal.Object2HTuple(value.Value));
                 }
             }
         }

@@ -36,7 +36,7 @@ namespace Brarilia.Halcon
             // Position is shown as (Y,X), that is row then column, after the width*height.
             string text = string.Format("{0}*{1}  ({2},{3})", locationInfo.ImageSize.Width, locationInfo.ImageSize.Height, locationInfo.Pos.Y, locationInfo.Pos.X);
             text += "  [";
-            foreach (object val in (object[])locationInfo.ChannelValues)
+            foreach (object val in locationInfo.ChannelValues)
             {
                 if (TypeInfo.IsFloat(val.GetType()))
                 {
@@ -58,15 +58,15 @@ namespace Brarilia.Halcon
                 int r = 0, g = 0, b = 0;
                 // Three channels are read as RGB and one channel as grey. Any other count leaves
                 // the swatch black.
-                if (((object[])locationInfo.ChannelValues).Length == 3)
+                if (locationInfo.ChannelValues.Length == 3)
                 {
-                    r = DataConvert.ToInt32(((object[])locationInfo.ChannelValues)[0], 0);
-                    g = DataConvert.ToInt32(((object[])locationInfo.ChannelValues)[1], 0);
-                    b = DataConvert.ToInt32(((object[])locationInfo.ChannelValues)[2], 0);
+                    r = DataConvert.ToInt32(locationInfo.ChannelValues[0], 0);
+                    g = DataConvert.ToInt32(locationInfo.ChannelValues[1], 0);
+                    b = DataConvert.ToInt32(locationInfo.ChannelValues[2], 0);
                 }
-                else if (((object[])locationInfo.ChannelValues).Length == 1)
+                else if (locationInfo.ChannelValues.Length == 1)
                 {
-                    r = DataConvert.ToInt32(((object[])locationInfo.ChannelValues)[0], 0);
+                    r = DataConvert.ToInt32(locationInfo.ChannelValues[0], 0);
                     g = r; b = r;
                 }
                 // Values are clamped to 0 to 255, so Color.FromArgb receives a valid range.

@@ -535,7 +535,7 @@ namespace Brarilia.Halcon
         {
             try
             {
-                HTuple dbTupleScale = (HTuple)dbScale;
+                HTuple dbTupleScale = dbScale;
 
                 HOperatorSet.GetMposition(HalconWindow, out HTuple y, out HTuple x, out HTuple mButton);
                 HOperatorSet.GetPart(HalconWindow, out HTuple r1, out HTuple c1, out HTuple r2, out HTuple c2);
@@ -676,7 +676,7 @@ namespace Brarilia.Halcon
         public void PaintCross(Point2d location, Color color, float size)
         {
             // 0.78 is the cross angle in radians.
-            HOperatorSet.GenCrossContourXld(out HObject obj, location.Y, location.X, (double)size, 0.78);
+            HOperatorSet.GenCrossContourXld(out HObject obj, location.Y, location.X, size, 0.78);
             Display(obj, Color2String(color));
         }
 
@@ -685,7 +685,7 @@ namespace Brarilia.Halcon
             // The line becomes a filled bar of thickness size, with circles of radius 1.5*size at
             // both ends. The angle is given as PI minus line.Rad.
             HOperatorSet.GenRectangle2(out HObject obj, line.Mid.Y, line.Mid.X,
-                Math.PI - line.Rad, line.Length / 2, (double)(size / 2));
+                Math.PI - line.Rad, line.Length / 2, size / 2);
             HOperatorSet.GenCircle(out HObject start, line.Start.Row, line.Start.Column, size * 1.5);
             HOperatorSet.GenCircle(out HObject end, line.End.Row, line.End.Column, size * 1.5);
 

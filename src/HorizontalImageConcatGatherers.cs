@@ -173,17 +173,14 @@ namespace Brarilia.Halcon
             outImage = null;
             try
             {
-                HImage imageLeft = left;
-                HImage imageRight = right;
-
-                eventArgs.Image1 = imageLeft;
-                eventArgs.Image2 = imageRight;
+                eventArgs.Image1 = left;
+                eventArgs.Image2 = right;
 
                 int leftWidth, leftHeight;
                 int rightWidth, rightHeight;
 
-                imageLeft.GetImageSize(out leftWidth, out leftHeight);
-                imageRight.GetImageSize(out rightWidth, out rightHeight);
+                left.GetImageSize(out leftWidth, out leftHeight);
+                right.GetImageSize(out rightWidth, out rightHeight);
 
                 // Column on the left is the column where the right image begins in the joined
                 // image. Column on the right is the first column taken from the right image.
@@ -192,12 +189,12 @@ namespace Brarilia.Halcon
 
                 // 将右侧图像偏移;平移后,右图有效图像坐标位于右侧
                 HOperatorSet.TileImagesOffset(
-                    imageLeft.ConcatObj(imageRight),
+                    left.ConcatObj(right),
                     out HObject outImageHObj,
                     new HTuple(0, 0),      // OffsetRow
-                    new HTuple(0, (int)columnLeft),      // OffsetCol
+                    new HTuple(0, columnLeft),      // OffsetCol
                     new HTuple(0, 0),      // Row1
-                    new HTuple(0, (int)columnRight),      // Col1
+                    new HTuple(0, columnRight),      // Col1
                     new HTuple(leftHeight, rightHeight),      // Row2
                     new HTuple(columnLeft, rightWidth),      // Col2
                     leftWidth + rightWidth,      // Width

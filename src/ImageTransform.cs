@@ -26,7 +26,7 @@ namespace Brarilia.Halcon
             if (src is HImage)
             {
 
-                target = ((HImage)src);
+                target = (HImage)src;
                 return;
             }
 
@@ -39,7 +39,7 @@ namespace Brarilia.Halcon
 
             if (src is Bitmap)
             {
-                m_bmp2Himg.Transform((System.Drawing.Bitmap)src, out target);
+                m_bmp2Himg.Transform((Bitmap)src, out target);
                 return;
             }
 
@@ -120,8 +120,7 @@ namespace Brarilia.Halcon
                     {
                         addrPtr = src.GetPtrFromPixelData();
                     }
-                    var himg = new HImage("byte", src.Width, src.Height, addrPtr);
-                    target = himg;
+                    target = new HImage("byte", src.Width, src.Height, addrPtr);
                 }
                 else if (src.Type == PixelType.BGR8)
                 {
