@@ -206,16 +206,16 @@ namespace Brarilia.Halcon
                 return;
             isInit = true;
 
-            // Types 0 and 1 rectify with the first plate pose. Type 2 uses the first reconstructed
-            // eye-to-hand pose.
-            if (this.CameraCalibType == 0 || this.CameraCalibType == 1)
+            // RadialDistortion and ImageToWorld rectify with the first plate pose. EyeHandMapImage
+            // uses the first reconstructed eye-to-hand pose.
+            if (this.CameraCalibType == (int)CameraCalibTypeEnum.RadialDistortion || this.CameraCalibType == (int)CameraCalibTypeEnum.ImageToWorld)
             {
                 if (CamParamOutter.Count >= 3)
                 {
                     prepare_rectification_map(out Map, CamParamInner, CamParamOutter[0], out MappingScale, out ObjInCamPoseMapping);
                 }
             }
-            else if (this.CameraCalibType == 2)
+            else if (this.CameraCalibType == (int)CameraCalibTypeEnum.EyeHandMapImage)
             {
                 if (ObjInCamPose.Count > 0)
                 {

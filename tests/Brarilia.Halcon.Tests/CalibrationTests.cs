@@ -84,7 +84,7 @@ namespace Brarilia.Halcon.Tests
             calibration.CamParamOutter.Add(Pose(0, 0, 1, 0, 0, 0));
             calibration.CamParamOutter.Add(Pose(0, 0, 1, 0, 0, 0));
             calibration.CamParamOutter.Add(Pose(0, 0, 1, 0, 0, 0));
-            calibration.CameraCalibType = 1;
+            calibration.CameraCalibType = (int)CameraCalibration.CameraCalibTypeEnum.ImageToWorld;
             calibration.init();
             HObject map = calibration.Map;
             calibration.init();
@@ -96,12 +96,12 @@ namespace Brarilia.Halcon.Tests
             Assert.Equal(Size(new HImage(map)), Size((HImage)mapped));
             Assert.InRange(Gray((HObject)mapped, 240, 320).D, Gray(image, 240, 320).D - 2, Gray(image, 240, 320).D + 2);
 
-            calibration.CameraCalibType = 0;
+            calibration.CameraCalibType = (int)CameraCalibration.CameraCalibTypeEnum.RadialDistortion;
             calibration.CalibrationImage(image, out object undistorted);
             Assert.Equal(new[] { 640, 480 }, Size((HImage)undistorted));
             Assert.Equal(Gray(image, 100, 200).I, Gray((HObject)undistorted, 100, 200).I);
 
-            calibration.CameraCalibType = 2;
+            calibration.CameraCalibType = (int)CameraCalibration.CameraCalibTypeEnum.EyeHandMapImage;
             calibration.EyeHandMap = map;
             calibration.CalibrationImage(image, out object eyeHand);
             Assert.Equal(Size(new HImage(map)), Size((HImage)eyeHand));
@@ -128,7 +128,7 @@ namespace Brarilia.Halcon.Tests
             HTuple plate = Pose(0, 0, 0.5, -30, 20, 0);
             for (int i = 0; i < 3; i++)
                 calibration.CamParamOutter.Add(plate);
-            calibration.CameraCalibType = 1;
+            calibration.CameraCalibType = (int)CameraCalibration.CameraCalibTypeEnum.ImageToWorld;
             calibration.init();
 
             // The world length of a one-pixel step, shortest over the directions, every 10 pixels.
@@ -315,7 +315,7 @@ namespace Brarilia.Halcon.Tests
             var calibration = Calibration();
             calibration.Name = "cam1";
             calibration.ImageCalibrationEnable = true;
-            calibration.CameraCalibType = 2;
+            calibration.CameraCalibType = (int)CameraCalibration.CameraCalibTypeEnum.EyeHandMapImage;
             calibration.RotationCenterX = 1.5;
             calibration.NPointHomMat2D = new HTuple(2.0, 0.0, 1.0, 0.0, 2.0, 3.0);
             calibration.CamParamOutter.Add(Pose(0, 0, 1, 0, 0, 0));
@@ -328,7 +328,7 @@ namespace Brarilia.Halcon.Tests
 
             Assert.Equal("cam1", back.Name);
             Assert.True(back.ImageCalibrationEnable);
-            Assert.Equal(2, back.CameraCalibType);
+            Assert.Equal((int)CameraCalibration.CameraCalibTypeEnum.EyeHandMapImage, back.CameraCalibType);
             Assert.Equal("caltab_30mm.descr", back.PlateDescription);
             Assert.Equal(1.5, back.RotationCenterX);
             Assert.Equal(Camera, back.CamParamInner);

@@ -20,7 +20,7 @@ namespace Brarilia.Halcon.Tests
                 Directory.Delete(m_dir, true);
         }
 
-        /// <summary>A dictionary with every kind of value the jobs use, one level nested.</summary>
+        /// <summary>A dictionary with every kind of value the project stores, one level nested.</summary>
         static HDictionaryNew Sample()
         {
             var dict = new HDictionaryNew();
