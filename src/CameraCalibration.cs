@@ -1468,14 +1468,14 @@ namespace Brarilia.Halcon
         {
             // Local iconic variables 
 
-            HObject ho_Image, ho_CircleXLD, ho_CircleWorldXLD;
+            HObject ho_GridRegion, ho_CircleXLD, ho_CircleWorldXLD;
             HObject ho_Rectangle, ho_Boundary;
 
             // Local control variables 
 
             HTuple hv_ObjInCamHomMat3D = new HTuple(), hv_ObjInCamPoseMapping0 = new HTuple();
             HTuple hv_ObjInCamPoseRotated = new HTuple();
-            HTuple hv_CamParamOrig = new HTuple(), hv_Width = new HTuple(), hv_Height = new HTuple();
+            HTuple hv_CamParValue = new HTuple(), hv_Width = new HTuple(), hv_Height = new HTuple();
             HTuple hv_Row = new HTuple(), hv_Column = new HTuple();
             HTuple hv_NRow = new HTuple(), hv_NCol = new HTuple(), hv_Phi = new HTuple();
             HTuple hv_Length1 = new HTuple(), hv_Length2 = new HTuple();
@@ -1485,7 +1485,7 @@ namespace Brarilia.Halcon
             HTuple hv_TranslationRow = new HTuple(), hv_TranslationColumn = new HTuple();
             // Initialize local and output iconic variables 
             HOperatorSet.GenEmptyObj(out ho_Map);
-            HOperatorSet.GenEmptyObj(out ho_Image);
+            HOperatorSet.GenEmptyObj(out ho_GridRegion);
             HOperatorSet.GenEmptyObj(out ho_CircleXLD);
             HOperatorSet.GenEmptyObj(out ho_CircleWorldXLD);
             HOperatorSet.GenEmptyObj(out ho_Rectangle);
@@ -1509,26 +1509,26 @@ namespace Brarilia.Halcon
                 HOperatorSet.HomMat3dToPose(hv_ObjInCamPoseMapping0, out hv_ObjInCamPoseRotated);
 
                 //Generate a dense grid of image points
-                hv_CamParamOrig.Dispose();
-                get_cam_par_data(hv_CameraParameters, "image_width", out hv_CamParamOrig);
+                hv_CamParValue.Dispose();
+                get_cam_par_data(hv_CameraParameters, "image_width", out hv_CamParValue);
                 hv_Width.Dispose();
                 using (new HDevDisposeHelper())
                 {
-                    hv_Width = hv_CamParamOrig.TupleSelect(0);
+                    hv_Width = hv_CamParValue.TupleSelect(0);
                 }
-                hv_CamParamOrig.Dispose();
-                get_cam_par_data(hv_CameraParameters, "image_height", out hv_CamParamOrig);
+                hv_CamParValue.Dispose();
+                get_cam_par_data(hv_CameraParameters, "image_height", out hv_CamParValue);
                 hv_Height.Dispose();
                 using (new HDevDisposeHelper())
                 {
-                    hv_Height = hv_CamParamOrig.TupleSelect(0);
+                    hv_Height = hv_CamParValue.TupleSelect(0);
                 }
-                ho_Image.Dispose();
+                ho_GridRegion.Dispose();
                 // A grid point every 20 pixels over the whole image samples the local scale
                 // everywhere. A coarser grid could miss the smallest scale.
-                HOperatorSet.GenGridRegion(out ho_Image, 20, 20, "points", hv_Width, hv_Height);
+                HOperatorSet.GenGridRegion(out ho_GridRegion, 20, 20, "points", hv_Width, hv_Height);
                 hv_Row.Dispose(); hv_Column.Dispose();
-                HOperatorSet.GetRegionPoints(ho_Image, out hv_Row, out hv_Column);
+                HOperatorSet.GetRegionPoints(ho_GridRegion, out hv_Row, out hv_Column);
                 //
                 //Project small circles around the points onto the 3D plane
                 using (new HDevDisposeHelper())
@@ -1599,7 +1599,7 @@ namespace Brarilia.Halcon
                         / hv_Scale + 0.5).TupleInt(), (((hv_TranslationColumn.TupleMax()) - (hv_TranslationColumn.TupleMin())) / hv_Scale + 0.5).TupleInt(),
                         hv_Scale, "bilinear");
                 }
-                ho_Image.Dispose();
+                ho_GridRegion.Dispose();
                 ho_CircleXLD.Dispose();
                 ho_CircleWorldXLD.Dispose();
                 ho_Rectangle.Dispose();
@@ -1608,7 +1608,7 @@ namespace Brarilia.Halcon
                 hv_ObjInCamHomMat3D.Dispose();
                 hv_ObjInCamPoseMapping0.Dispose();
                 hv_ObjInCamPoseRotated.Dispose();
-                hv_CamParamOrig.Dispose();
+                hv_CamParValue.Dispose();
                 hv_Width.Dispose();
                 hv_Height.Dispose();
                 hv_Row.Dispose();
@@ -1631,7 +1631,7 @@ namespace Brarilia.Halcon
             }
             catch (HalconException HDevExpDefaultException1)
             {
-                ho_Image.Dispose();
+                ho_GridRegion.Dispose();
                 ho_CircleXLD.Dispose();
                 ho_CircleWorldXLD.Dispose();
                 ho_Rectangle.Dispose();
@@ -1640,7 +1640,7 @@ namespace Brarilia.Halcon
                 hv_ObjInCamHomMat3D.Dispose();
                 hv_ObjInCamPoseMapping0.Dispose();
                 hv_ObjInCamPoseRotated.Dispose();
-                hv_CamParamOrig.Dispose();
+                hv_CamParValue.Dispose();
                 hv_Width.Dispose();
                 hv_Height.Dispose();
                 hv_Row.Dispose();
@@ -1671,18 +1671,18 @@ namespace Brarilia.Halcon
         {
             // Local control variables 
 
-            HTuple hv_CamParNames = new HTuple(), hv_CamParNames2 = new HTuple();
+            HTuple hv_CameraType = new HTuple(), hv_ParamNames = new HTuple();
             HTuple hv_I = new HTuple(), hv_Name = new HTuple(), hv_Pos = new HTuple();
             // Initialize local and output iconic variables 
             hv_ParamValue = new HTuple();
             try
             {
                 //Determine the parameter names
-                hv_CamParNames.Dispose(); hv_CamParNames2.Dispose();
-                get_cam_par_names(hv_CameraParam, out hv_CamParNames, out hv_CamParNames2);
+                hv_CameraType.Dispose(); hv_ParamNames.Dispose();
+                get_cam_par_names(hv_CameraParam, out hv_CameraType, out hv_ParamNames);
                 hv_ParamValue.Dispose();
                 hv_ParamValue = new HTuple();
-                for (hv_I = 0; (int)hv_I <= (int)((new HTuple(hv_ParamName.TupleLength())) - 1); hv_I = (int)hv_I + (int)1)
+                for (hv_I = 0; (int)hv_I <= (int)((new HTuple(hv_ParamName.TupleLength())) - 1); hv_I = (int)hv_I + 1)
                 {
                     hv_Name.Dispose();
                     using (new HDevDisposeHelper())
@@ -1695,7 +1695,7 @@ namespace Brarilia.Halcon
                         {
                             {
                                 HTuple
-                                  ExpTmpOutVar_0 = hv_ParamValue.TupleConcat(hv_CamParNames);
+                                  ExpTmpOutVar_0 = hv_ParamValue.TupleConcat(hv_CameraType);
                                 hv_ParamValue.Dispose();
                                 hv_ParamValue = ExpTmpOutVar_0;
                             }
@@ -1706,7 +1706,7 @@ namespace Brarilia.Halcon
                         hv_Pos.Dispose();
                         using (new HDevDisposeHelper())
                         {
-                            hv_Pos = hv_CamParNames2.TupleFind(hv_Name);
+                            hv_Pos = hv_ParamNames.TupleFind(hv_Name);
                         }
                         // TupleFind returns -1 when the name is absent, and that is treated as an
                         // unknown parameter.
@@ -1730,8 +1730,8 @@ namespace Brarilia.Halcon
                     }
                 }
 
-                hv_CamParNames.Dispose();
-                hv_CamParNames2.Dispose();
+                hv_CameraType.Dispose();
+                hv_ParamNames.Dispose();
                 hv_I.Dispose();
                 hv_Name.Dispose();
                 hv_Pos.Dispose();
@@ -1740,8 +1740,8 @@ namespace Brarilia.Halcon
             }
             catch (HalconException HDevExpDefaultException1)
             {
-                hv_CamParNames.Dispose();
-                hv_CamParNames2.Dispose();
+                hv_CameraType.Dispose();
+                hv_ParamNames.Dispose();
                 hv_I.Dispose();
                 hv_Name.Dispose();
                 hv_Pos.Dispose();
@@ -2263,8 +2263,8 @@ namespace Brarilia.Halcon
             // Local control variables 
 
             HTuple hv_GPInCamX = new HTuple(), hv_GPInCamY = new HTuple();
-            HTuple hv_GPInCamZ = new HTuple(), hv_LossRow = new HTuple();
-            HTuple hv_LossCol = new HTuple();
+            HTuple hv_GPInCamZ = new HTuple(), hv_PlaneX = new HTuple();
+            HTuple hv_PlaneY = new HTuple();
             HTuple hv_HomMat3D = new HTuple(), hv_GraspingPoseInCam = new HTuple();
             // Initialize local and output iconic variables 
             hv_ObjInBasePose = new HTuple();
@@ -2273,32 +2273,32 @@ namespace Brarilia.Halcon
                 //Compute 3D grasp positions in the stationary camera
                 if ((int)(hv_RectifyImages) != 0)
                 {
-                    hv_LossRow.Dispose();
+                    hv_PlaneX.Dispose();
                     using (new HDevDisposeHelper())
                     {
-                        hv_LossRow = hv_GraspingPointColumn * hv_MappingScale;
+                        hv_PlaneX = hv_GraspingPointColumn * hv_MappingScale;
                     }
-                    hv_LossCol.Dispose();
+                    hv_PlaneY.Dispose();
                     using (new HDevDisposeHelper())
                     {
-                        hv_LossCol = hv_GraspingPointRow * hv_MappingScale;
+                        hv_PlaneY = hv_GraspingPointRow * hv_MappingScale;
                     }
                     hv_GPInCamX.Dispose(); hv_GPInCamY.Dispose(); hv_GPInCamZ.Dispose();
-                    HOperatorSet.AffineTransPoint3d(hv_MPInCamHomMat3DMapping, hv_LossRow, hv_LossCol,
+                    HOperatorSet.AffineTransPoint3d(hv_MPInCamHomMat3DMapping, hv_PlaneX, hv_PlaneY,
                         0, out hv_GPInCamX, out hv_GPInCamY, out hv_GPInCamZ);
                 }
                 else
                 {
-                    hv_LossRow.Dispose();
-                    hv_LossCol.Dispose();
+                    hv_PlaneX.Dispose();
+                    hv_PlaneY.Dispose();
                     // In unrectified mode, the image point is projected onto the plane of the
                     // given pose and then lifted into camera coordinates, with z = 0 on the plane.
                     HOperatorSet.ImagePointsToWorldPlane(hv_CameraParam, hv_MPInCamPose, hv_GraspingPointRow,
-                        hv_GraspingPointColumn, "m", out hv_LossRow, out hv_LossCol);
+                        hv_GraspingPointColumn, "m", out hv_PlaneX, out hv_PlaneY);
                     hv_HomMat3D.Dispose();
                     HOperatorSet.PoseToHomMat3d(hv_MPInCamPose, out hv_HomMat3D);
                     hv_GPInCamX.Dispose(); hv_GPInCamY.Dispose(); hv_GPInCamZ.Dispose();
-                    HOperatorSet.AffineTransPoint3d(hv_HomMat3D, hv_LossRow, hv_LossCol, 0, out hv_GPInCamX,
+                    HOperatorSet.AffineTransPoint3d(hv_HomMat3D, hv_PlaneX, hv_PlaneY, 0, out hv_GPInCamX,
                         out hv_GPInCamY, out hv_GPInCamZ);
                 }
                 //
@@ -2316,8 +2316,8 @@ namespace Brarilia.Halcon
                 hv_ObjInBasePose[HTuple.TupleGenSequence(3, 5, 1)] = (new HTuple(0).TupleConcat(0)).TupleConcat(
                     (hv_GraspingPointAngle.TupleDeg()).TupleFmod(360));
 
-                hv_LossRow.Dispose();
-                hv_LossCol.Dispose();
+                hv_PlaneX.Dispose();
+                hv_PlaneY.Dispose();
                 hv_GPInCamX.Dispose();
                 hv_GPInCamY.Dispose();
                 hv_GPInCamZ.Dispose();
@@ -2328,8 +2328,8 @@ namespace Brarilia.Halcon
             }
             catch (HalconException hv_Exception)
             {
-                hv_LossRow.Dispose();
-                hv_LossCol.Dispose();
+                hv_PlaneX.Dispose();
+                hv_PlaneY.Dispose();
                 hv_GPInCamX.Dispose();
                 hv_GPInCamY.Dispose();
                 hv_GPInCamZ.Dispose();
@@ -2350,7 +2350,7 @@ namespace Brarilia.Halcon
         {
             // Local iconic variables 
 
-            HObject ho_AppInfoBoardDescr;
+            HObject ho_ImageCaltab;
 
             // Local control variables 
 
@@ -2360,11 +2360,11 @@ namespace Brarilia.Halcon
             HTuple hv_CalibrationError = new HTuple(), hv_CalibrationCamParams = new HTuple();
             HTuple hv_CameraPose = new HTuple(), hv_PlaneInCamPose = new HTuple();
             // Initialize local and output iconic variables 
-            HOperatorSet.GenEmptyObj(out ho_AppInfoBoardDescr);
+            HOperatorSet.GenEmptyObj(out ho_ImageCaltab);
             try
             {
-                ho_AppInfoBoardDescr.Dispose();
-                read_dict_object(out ho_AppInfoBoardDescr, hv_CalibObjectData, "ImageCaltab");
+                ho_ImageCaltab.Dispose();
+                read_dict_object(out ho_ImageCaltab, hv_CalibObjectData, "ImageCaltab");
                 read_dict_tuple(hv_CalibObjectData, "CalPlateDescr", out hv_CalPlateDescr);
                 read_dict_tuple(hv_CalibObjectData, "CalPlateThickness", out hv_CalPlateThickness);
                 read_dict_tuple(hv_CalibObjectData, "StartCamParam", out hv_CamParamOrig);
@@ -2378,7 +2378,7 @@ namespace Brarilia.Halcon
                 HOperatorSet.CreateCalibData("calibration_object", 1, 1, out hv_CalibrationID);
                 HOperatorSet.SetCalibDataCamParam(hv_CalibrationID, 0, new HTuple(), hv_CamParamOrig);
                 HOperatorSet.SetCalibDataCalibObject(hv_CalibrationID, 0, hv_CalPlateDescr);
-                HOperatorSet.FindCalibObject(ho_AppInfoBoardDescr, hv_CalibrationID, 0, 0, 0,
+                HOperatorSet.FindCalibObject(ho_ImageCaltab, hv_CalibrationID, 0, 0, 0,
                     new HTuple(), new HTuple());
                 // Focus is excluded from optimisation, because a single image of a plate cannot
                 // determine focal length and distance independently.
@@ -2411,7 +2411,7 @@ namespace Brarilia.Halcon
                 HOperatorSet.SetDictTuple(hv_CalibObjectData, "PlaneInCamPose", hv_PlaneInCamPose);
                 HOperatorSet.ClearCalibData(hv_CalibrationID);
 
-                ho_AppInfoBoardDescr.Dispose();
+                ho_ImageCaltab.Dispose();
 
                 hv_CalPlateDescr.Dispose();
                 hv_CalPlateThickness.Dispose();
@@ -2426,7 +2426,7 @@ namespace Brarilia.Halcon
             }
             catch (HalconException hv_Exception)
             {
-                ho_AppInfoBoardDescr.Dispose();
+                ho_ImageCaltab.Dispose();
 
                 hv_CalPlateDescr.Dispose();
                 hv_CalPlateThickness.Dispose();
